@@ -1,0 +1,48 @@
+using Automation.Foundation;
+using System;
+using System.Web;
+using System.Web.Routing;
+using System.Net.Mail;
+using Automation.Foundation.Data;
+
+namespace ApplicationEvents
+{
+	public class Global : System.Web.HttpApplication
+	{
+
+		protected void Application_Start(object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Session_Start(object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_BeginRequest(object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_AuthenticateRequest(object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_Error(object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Session_End(object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_End(object sender, EventArgs e)
+		{
+
+		}
+	}
+}

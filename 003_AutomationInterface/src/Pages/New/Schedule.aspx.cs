@@ -1,0 +1,22 @@
+using System;
+using System.Linq;
+using Telerik.Web.UI;
+
+namespace Automation.Interface.Pages.New
+{
+    /// <summary>
+    /// Highlights the "Schedule" item in the master page's menu.
+    /// </summary>
+    public class Schedule : System.Web.UI.Page
+    {
+        protected global::Automation.Interface.UserControls.New.Schedule Schedule1;
+        protected RadAjaxManagerProxy RadAjaxManagerProxy1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            RadMenu rmNavigate = (RadMenu)Page.Master.FindControl("rmNavigate");
+            // First throws if no menu item has this exact text.
+            rmNavigate.Items.First(m => m.Text == "Schedule").Selected = true;
+        }
+    }
+}
