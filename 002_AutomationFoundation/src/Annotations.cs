@@ -8,6 +8,7 @@ namespace Automation.Foundation
     public enum InterfaceType
     {
         Empty = -1,
+        NotSpecified = 0,
         TextBox = 1,
         Checkbox = 2,
         DropDown = 3,

@@ -1,6 +1,5 @@
 using Automation.Foundation.API;
 using Automation.Foundation.Common;
-using Automation.Foundation.Common.Exceptions;
 using Automation.Foundation.Data;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,6 @@ using System.Net.Mail;
 using System.Reflection;
 using System.Text;
 using System.Web;
-using static Automation.Foundation.Common.Encryptor;
 using static Automation.Foundation.Data.Lookups;
 using Task = System.Threading.Tasks.Task;
 
@@ -86,7 +84,7 @@ namespace Automation.Foundation
             {
                AddMessage(string.Format("{0} = {1}",
                    parameter.ObjectMemberName,
-                   (parameter.InterfaceTypeID == InterfaceType.Secret ? "************" : supporter.GetValue(parameter.ParameterXml, parameter.DataTypeID).ToString())));
+                   (parameter.InterfaceTypeID == (short)InterfaceType.Secret ? "************" : supporter.GetValue(parameter.ParameterXml, parameter.DataTypeID).ToString())));
             }
          }
          else
@@ -437,7 +435,7 @@ namespace Automation.Foundation
                   // as arguments.
                   if (!pm.Binary)
                   {
-                     if (pm.DataTypeID == DataTypeID.EnvironmentVariable)
+                     if (pm.DataTypeID == (int)ParameterDataTypeID.EnvironmentVariable)
                      {
                         // These values are set for this process only, so a child executable
                         // inherits them.
@@ -451,7 +449,7 @@ namespace Automation.Foundation
                            new ExeArguments()
                            { 
                               Value = supporter.GetValue(pm.ParameterXml, pm.DataTypeID).ToString(), 
-                              IsSecret = pm.InterfaceTypeID == InterfaceType.Secret
+                              IsSecret = pm.InterfaceTypeID == (short)InterfaceType.Secret
                            });
                      }
                   }
@@ -476,7 +474,7 @@ namespace Automation.Foundation
                foreach (ObjectParameter pm in ObjectParameters)
                {
                   // task type headers
-                  if (pm.DataTypeID == DataTypeID.Header)
+                  if (pm.DataTypeID == (int)ParameterDataTypeID.HttpHeader)
                      httpHeaders
                         .Add(new HttpHeader()
                         {
@@ -496,7 +494,7 @@ namespace Automation.Foundation
                      to.SetValue(catalog, supporter.GetValue(pm.ParameterXml, pm.DataTypeID));
                   }
                   //ordinary param into QueryString
-                  else if (pm.InterfaceTypeID != InterfaceType.Secret)
+                  else if (pm.InterfaceTypeID != (short)InterfaceType.Secret)
                   {
                      apiParams = apiParams +
                                  (apiParams.Length == 0 ? string.Empty : "&") +
@@ -551,7 +549,7 @@ namespace Automation.Foundation
                      }
                   }
 
-                  if (p.DataTypeID == DataTypeID.EnvironmentVariable)
+                  if (p.DataTypeID == (int)ParameterDataTypeID.EnvironmentVariable)
                   {
                      Environment.SetEnvironmentVariable(p.ObjectMemberName,
                          supporter.GetValue(p.ParameterXml, p.DataTypeID).ToString(),

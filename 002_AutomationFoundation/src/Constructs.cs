@@ -5,7 +5,6 @@ using Automation.Foundation.Data;
 using System.Net.Mail;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using Automation.Foundation.Security;
 using System.Net.Http;
 
 namespace Automation.Foundation

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.ComponentModel.Composition;
 using Automation.Foundation.Data;
-using Automation.Foundation.Security;
 using Automation.Foundation.Support;
-using Automation.Foundation.Engine;
 using Automation.Foundation.Common;
 using System.ComponentModel.Composition.Hosting;
 

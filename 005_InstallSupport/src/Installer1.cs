@@ -1,6 +1,5 @@
 using Automation.Foundation;
 using Automation.Foundation.ActivationServiceReference;
-using Automation.Foundation.Data.SettingStructure;
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using Automation.Foundation.Common;
 using Automation.Foundation.Data;
 using System.Data.Linq;
-using Automation.Foundation.Interface;
 using System.Web.Script.Serialization;
 
 namespace Automation.Foundation.API
@@ -331,13 +330,13 @@ namespace Automation.Foundation.API
                                 // Skips completion links when the run failed and failure links
                                 // when it completed. Any other event on the link falls through to
                                 // the next check.
-                                if ((run.StatusID == (int)StatusID.Failed && linkedSchedule.EventID == (int)EventID.Completed) ||
-                                    (run.StatusID == (int)StatusID.Completed && linkedSchedule.EventID == (int)EventID.Failed))
+                                if ((run.StatusID == (int)StatusID.Failed && linkedSchedule.EventID == (int)LincedScheduleEventID.OnSuccess) ||
+                                    (run.StatusID == (int)StatusID.Completed && linkedSchedule.EventID == (int)LincedScheduleEventID.OnFailure))
                                     continue;
 
                                 // A CompletedCustom link starts only when the caller passes
                                 // runOutputFlag as true.
-                                if (linkedSchedule.EventID == (int)EventID.CompletedCustom && !runOutputFlag)
+                                if (linkedSchedule.EventID == (int)LincedScheduleEventID.OnOutputFlag && !runOutputFlag)
                                     continue;
 
                                 var lstParent = context.ScheduleTasks.FirstOrDefault(m => m.ScheduleTaskID == linkedSchedule.LinkedScheduleTaskID);
@@ -716,7 +715,7 @@ namespace Automation.Foundation.API
         /// <param name="runID"></param>
         /// <param name="priorityID"></param>
         /// <returns></returns>
-        internal Task GetTask(long runID, out byte priorityID)
+        internal Data.Task GetTask(long runID, out byte priorityID)
         {
             priorityID = 0;
             using (var context = new AutomationDataContext(ConnString.Automation))

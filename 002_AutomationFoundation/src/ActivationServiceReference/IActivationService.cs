@@ -14,4 +14,27 @@ namespace Automation.Foundation.ActivationServiceReference {
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IActivationService/SetupRemoteDB", ReplyAction="http://tempuri.org/IActivationService/SetupRemoteDBResponse")]
         string SetupRemoteDB(string UniqueID);
     }
+    
+    public interface IActivationServiceChannel : Automation.Foundation.ActivationServiceReference.IActivationService, System.ServiceModel.IClientChannel {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public partial class ActivationServiceClient : System.ServiceModel.ClientBase<Automation.Foundation.ActivationServiceReference.IActivationService>, Automation.Foundation.ActivationServiceReference.IActivationService {
+        
+        public ActivationServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        public string GetProductKey(string InfoXML) {
+            return base.Channel.GetProductKey(InfoXML);
+        }
+        
+        public string InstallationInfo(string InfoXML) {
+            return base.Channel.InstallationInfo(InfoXML);
+        }
+        
+        public string SetupRemoteDB(string UniqueID) {
+            return base.Channel.SetupRemoteDB(UniqueID);
+        }
+    }
 }

@@ -29,7 +29,7 @@ namespace Automation.Foundation.AdminTasks
             CallToUrl().Wait();
         }
 
-        public async Task CallToUrl()
+        public async System.Threading.Tasks.Task CallToUrl()
         {
             bool success = true;
             try

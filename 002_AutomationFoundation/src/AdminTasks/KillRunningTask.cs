@@ -94,7 +94,7 @@ namespace Automation.Foundation.AdminTasks
                 }
                 // The run is marked Canceled whatever happened: already finished, process ended,
                 // or process not found.
-                tasks.StatusID = (int)StatusID.Canceled;
+                tasks.StatusID = (int)StatusID.Failed;
                 tasks.EndTime = DateTime.Now;
                 tasks.Output = tasks.Output + "<br/>" + r;
                 dataContext.SubmitChanges();
