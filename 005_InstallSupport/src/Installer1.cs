@@ -1,5 +1,6 @@
 using Automation.Foundation;
 using Automation.Foundation.ActivationServiceReference;
+using Common = Automation.Foundation.Common;
 using System;
 using System.Collections;
 using System.ComponentModel;
