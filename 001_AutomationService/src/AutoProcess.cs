@@ -50,7 +50,7 @@ namespace Automation.Service
                     // Start.
                     currentTask.ProcessID = process.Id;
                     currentTask.StartTime = DateTime.Now;
-                    currentTask.StatusID = (byte)FileTaskStatus.Running;
+                    currentTask.StatusID = (byte)StatusID.Running;
                     db.SubmitChanges();
                 }
 
@@ -65,7 +65,7 @@ namespace Automation.Service
                     // The same lookup repeats here, so a missing row throws again and escapes
                     // Launch.
                     RunLog currentTask = db.RunLogs.Single(m => m.RunID == task.RunID);
-                    currentTask.StatusID = (byte)FileTaskStatus.Failed;
+                    currentTask.StatusID = (byte)StatusID.Failed;
                     // Appends rather than replaces, keeping any output already recorded for the
                     // run.
                     currentTask.Output += "\nError: " + err.ToString();

@@ -4,9 +4,7 @@ using System.Timers;
 using System.ServiceModel;
 using System.ServiceProcess;
 using Automation.Foundation.Support;
-using Automation.Service.BusinessLogic;
 using Automation.Foundation;
-using Automation.Foundation.Services;
 using System.Linq;
 
 namespace Automation.Service

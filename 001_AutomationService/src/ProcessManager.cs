@@ -149,7 +149,7 @@ namespace Automation.Service
                             // too, so one run more than availableTasks can be taken. HIGH priority
                             // runs never stop the loop. Because of the ordering, only
                             // lower-priority runs that follow can hit the break.
-                            if (submittedTasks.Count() > availableTasks && task.PriorityID != (int)Foundation.Data.PriorityID.HIGH)
+                            if (submittedTasks.Count() > availableTasks && task.PriorityID != (int)Foundation.Data.PriorityID.High)
                             {
                                 break;
                             }
@@ -162,7 +162,7 @@ namespace Automation.Service
                             // For pooled tasks, other runs of the same task in status 2 or 3 use
                             // up pool slots. With PoolsCount 2 and two such runs, this run is
                             // skipped but the loop goes on. HIGH priority ignores the pool limit.
-                            if (!task.Pooled || modelCount < task.PoolsCount || task.PriorityID == (int)Foundation.Data.PriorityID.HIGH)
+                            if (!task.Pooled || modelCount < task.PoolsCount || task.PriorityID == (int)Foundation.Data.PriorityID.High)
                             {
                                 TaskSubmitted submittedTask = new TaskSubmitted();
 
@@ -178,7 +178,7 @@ namespace Automation.Service
                                 using (AutomationDataContext modelSubmitContext = new AutomationDataContext(ConnString.Automation))
                                 {
                                     RunLog modelSubmit = modelSubmitContext.RunLogs.Single(m => (m.RunID == task.RunID));
-                                    modelSubmit.StatusID = (byte)StatusID.SUBMITTED;
+                                    modelSubmit.StatusID = (byte)StatusID.Submitted;
 
                                     modelSubmitContext.SubmitChanges();
                                 }

@@ -46,7 +46,7 @@ namespace Automation.Service
                     var processes = Process.GetProcesses();
                     if (processes.FirstOrDefault(m => m.Id == running.processID && m.ProcessName.StartsWith(Foundation.SettingsService.AutmationExecutableName)) == null)
                     {
-                        service.UpdateTaskStatus(running.runID, Foundation.Data.StatusID.CANCELED, "Task was canceled. Cannot find process for the task.");
+                        service.UpdateTaskStatus(running.runID, Foundation.Data.StatusID.Failed, "Task was canceled. Cannot find process for the task.");
                     }
                 }
             }

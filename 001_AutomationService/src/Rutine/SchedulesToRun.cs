@@ -133,7 +133,7 @@ namespace Automation.Service.Rutine {
                                                 int daysInMonth = DateTime.DaysInMonth(today.Year, today.Month);
                                                 DayOfWeek dayInWeekOfMonth = DayOfWeek.Monday;
                                                 // Day of the month by order number
-                                                if (typeID == (int)ScheduleDays.Day) {
+                                                if (typeID == (int)ScheduleDayTypeID.day) {
                                                     //last day in month
                                                     if (orderID == 5) {
                                                         if (DateTime.Now.Day == daysInMonth) {
@@ -144,7 +144,7 @@ namespace Automation.Service.Rutine {
                                                         DayAccurance(s);
                                                     }
                                                     // every weekday in month i.e. everyWeekday in mnth
-                                                } else if (typeID == (int)ScheduleDays.WeekDay) {
+                                                } else if (typeID == (int)ScheduleDayTypeID.weekday) {
                                                     // The list holds this month's Monday to Friday dates
                                                     // in calendar order, so index 0 is the first
                                                     // weekday.
@@ -161,7 +161,7 @@ namespace Automation.Service.Rutine {
                                                         }
                                                     }
                                                     //every weekend dqy in month i.e. everyWeekendday in mnth
-                                                } else if (typeID == (int)ScheduleDays.WeekEnd) {
+                                                } else if (typeID == (int)ScheduleDayTypeID.weekendDay) {
                                                     // The list holds only this month's Saturdays, in
                                                     // date order.
                                                     List<DateTime> weekendDays = GetWeekends(daysInMonth);
@@ -178,25 +178,25 @@ namespace Automation.Service.Rutine {
                                                     }
                                                 } else {
                                                     switch (typeID) {
-                                                        case (int)ScheduleDays.Monday:
+                                                        case (int)ScheduleDayTypeID.Monday:
                                                             dayInWeekOfMonth = DayOfWeek.Monday;
                                                             break;
-                                                        case (int)ScheduleDays.Tuesday:
+                                                        case (int)ScheduleDayTypeID.Tuesday:
                                                             dayInWeekOfMonth = DayOfWeek.Tuesday;
                                                             break;
-                                                        case (int)ScheduleDays.Wednesday:
+                                                        case (int)ScheduleDayTypeID.Wednesday:
                                                             dayInWeekOfMonth = DayOfWeek.Wednesday;
                                                             break;
-                                                        case (int)ScheduleDays.Thursday:
+                                                        case (int)ScheduleDayTypeID.Thursday:
                                                             dayInWeekOfMonth = DayOfWeek.Thursday;
                                                             break;
-                                                        case (int)ScheduleDays.Friday:
+                                                        case (int)ScheduleDayTypeID.Friday:
                                                             dayInWeekOfMonth = DayOfWeek.Friday;
                                                             break;
-                                                        case (int)ScheduleDays.Saturday:
+                                                        case (int)ScheduleDayTypeID.Saturday:
                                                             dayInWeekOfMonth = DayOfWeek.Saturday;
                                                             break;
-                                                        case (int)ScheduleDays.Sunday:
+                                                        case (int)ScheduleDayTypeID.Sunday:
                                                             dayInWeekOfMonth = DayOfWeek.Sunday;
                                                             break;
                                                     }
@@ -369,7 +369,7 @@ namespace Automation.Service.Rutine {
                 TaskID = s.TaskID,
                 PriorityID = s.PriorityID,
                 Comment = s.Comment,
-                StatusID = (int)TaskStatuses.Statuses.Waiting_to_Start,
+                StatusID = (int)StatusID.Submitted,
                 QueueTime = DateTime.Now,
                 Scheduled = true,
                 UserID = s.UserID,

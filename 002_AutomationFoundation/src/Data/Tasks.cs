@@ -32,7 +32,7 @@ namespace Automation.Foundation.Data
                     TaskID = taskID,
                     PriorityID = priorityID,
                     Comment = comment,
-                    StatusID = (byte)StatusID.Queued,
+                    StatusID = (byte)StatusID.Submitted,
                     QueueTime = DateTime.Now,
                     Scheduled = scheduled,
                     NotifyOnlyUser = notifyOnlyUser,
