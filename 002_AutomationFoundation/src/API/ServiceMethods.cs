@@ -399,9 +399,6 @@ namespace Automation.Foundation.API
                                 // GetRunInput can restore them before the child runs.
                                 string dicts = j.Serialize(Environment.GetEnvironmentVariables());
                                 settingsService.WriteCache(variableScopeCache, dicts);
-                                // This writes runOutput under the same key as the variables, right
-                                // after the environment snapshot.
-                                settingsService.WriteCache(variableScopeCache, runOutput);
 
                                 // variable scope - input cache
                                 if (runOutput != null && runOutput.Length > 0)

@@ -97,7 +97,7 @@ namespace Automation.Foundation.AdminTasks
             settings.DeleteCacheFile(inputFilename);
 
             // Read output;
-            Output = settings.ReadCacheFile(outputFilename);
+            Output = settings.ReadCacheFile(settings.CacheFilePath(outputFilename));
 
             Report();
         }
