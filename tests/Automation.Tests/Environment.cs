@@ -73,6 +73,19 @@ namespace Automation.Tests
         }
 
         /// <summary>
+        /// The Mono runtime under a name that starts with the runner's, as the service's start
+        /// runs it, so that the product's process-name checks find the runs it starts.
+        /// </summary>
+        public static readonly Lazy<string> TaskHost = new Lazy<string>(() =>
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "automation-tests");
+            Directory.CreateDirectory(folder);
+            string host = Path.Combine(folder, "TaskHost");
+            if (!File.Exists(host)) Run("cp", "/usr/bin/mono-sgen " + host, folder, 30);
+            return host;
+        });
+
+        /// <summary>
         /// Starts Task.exe for the run in the runner's folder and records its process as the
         /// service does; runtime names the Mono runtime that runs it.
         /// </summary>
@@ -101,7 +114,7 @@ namespace Automation.Tests
         /// </summary>
         public static RunLog RunTask(long runID, string notify = null, string registry = null)
         {
-            using (var process = StartTask(runID, notify, "mono", registry))
+            using (var process = StartTask(runID, notify, TaskHost.Value, registry))
             {
                 process.WaitForExit(120000);
             }

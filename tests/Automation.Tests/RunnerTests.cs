@@ -319,5 +319,34 @@ namespace Automation.Tests
             Assert.Equal(2, mails.Count);
             Assert.All(mails, m => Assert.Contains("X-Envelope-To: only.me@example.test\r\nX-Authenticated-User", m));
         }
+   
+        [Fact]
+        public void MissingTaskReinstallsStoredFilesAndRestartsOrFails()
+        {
+            long load = loadCatalog.Value;
+            int taskID = TaskID(HelloWorldContract);
+            string catalog = Path.Combine(RunnerFolder, "AddIns/Automation.Catalogs.dll");
+            byte[] content = File.ReadAllBytes(catalog);
+            File.Delete(catalog);
+            try
+            {
+                Assert.True(new ServiceMethods().RunTask(taskID));
+                var log = RunTask(LastRun(taskID));
+
+                Assert.Equal((byte)StatusID.Submitted, log.StatusID);
+                Assert.Contains("Task files are installed to " + Environment.MachineName + " machine and task is restarded.", log.Output);
+                Assert.Equal(content, File.ReadAllBytes(catalog));
+                Assert.Equal((byte)StatusID.Completed, RunTask(log.RunID).StatusID);
+            }
+            finally
+            {
+                File.WriteAllBytes(catalog, content);
+            }
+
+            var missing = RunTask(new ServiceMethods().RunTask(AddTask("Nowhere", "tests.nowhere", null, null)) ? LastRun(TaskID("tests.nowhere")) : 0);
+
+            Assert.Equal((byte)StatusID.Failed, missing.StatusID);
+            Assert.Contains("Cannot find the task to run in dll libraries on " + Environment.MachineName + " machine. Check if task dll was installed.", missing.Output);
+        }
     }
 }
