@@ -54,7 +54,7 @@ namespace Automation.Service.API
         [OperationContract()]
         bool RunTask(int taskID, int[] parameterIDs, object[] parameterValue);
 
-        [OperationContract()]
+        [OperationContract(Name = "RunTaskByName")]
         bool RunTask(string taskName, string[] parameterNames, object[] parameterValue);
 
         /// <summary>
