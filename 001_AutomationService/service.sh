@@ -13,8 +13,10 @@ case "${1:-start}" in
     ln -f /usr/bin/mono-sgen "$dir/TaskHost" 2>/dev/null || cp /usr/bin/mono-sgen "$dir/TaskHost"
     cd "$dir"
     MONO_IOMAP=all nohup "$dir/TaskHost" /usr/lib/mono/4.5/mono-service.exe -d:"$dir" -l:"$lock" AutomationService.exe </dev/null >"$dir/service.log" 2>&1 &
-    for i in $(seq 1 50); do [ -s "$lock" ] && break; sleep 0.2; done
-    echo "Automation Service started (pid $(cat "$lock"))"
+    # Ready once the WCF API (its address in App.config) accepts connections.
+    port=$(grep -o 'baseAddress="http://[^"]*' AutomationService.exe.config | sed -E 's|.*:([0-9]+)/.*|\1|')
+    for i in $(seq 1 150); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.2; done
+    echo "Automation Service started (pid $(cat "$lock"), API on port $port)"
     ;;
   stop)
     if [ -s "$lock" ]; then kill "$(cat "$lock")" && echo "Automation Service stopped"; fi

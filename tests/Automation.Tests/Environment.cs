@@ -25,7 +25,10 @@ namespace Automation.Tests
 
         public static string Database { get { return database.Value; } }
 
-        static string Create()
+        /// <summary>
+        /// Creates a new database set up as the setup page does and points the product at it.
+        /// </summary>
+        public static string Create()
         {
             if (RegEdit.Read(SettingsService.KeyKey, true) == null)
             {

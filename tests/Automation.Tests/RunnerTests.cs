@@ -90,7 +90,7 @@ namespace Automation.Tests
             Assert.Contains("No parameters", log.Output);
         }
    
-        static string Script(string name, string text)
+        internal static string Script(string name, string text)
         {
             string folder = Path.Combine(Path.GetTempPath(), "automation-tests");
             Directory.CreateDirectory(folder);
@@ -99,7 +99,7 @@ namespace Automation.Tests
             return path;
         }
 
-        static int ExecTask(string name, string script)
+        internal static int ExecTask(string name, string script)
         {
             var settings = new SettingsService();
             string options = settings.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, 1, null);
@@ -211,7 +211,7 @@ namespace Automation.Tests
             Assert.Equal(new[] { "POST /api/items?x=1&name=big+widget token=abc body={\"a\":1}", "GET /api/missing?name=w token=abc body=" }, server.Result);
         }
 
-        static int ScheduleTask(int taskID, string name, params object[] values)
+        internal static int ScheduleTask(int taskID, string name, params object[] values)
         {
             using (var db = new AutomationDataContext())
             {

@@ -14,7 +14,8 @@ namespace Automation.Tests
 {
     /// <summary>
     /// The test run keeps its own registry (MONO_REGISTRY_PATH), in which no trial is registered
-    /// until these tests install the product; they run before every other test class.
+    /// until these tests install the product; they run before every other test class, and the
+    /// service tests, which start the service on a database of their own, run last.
     /// </summary>
     public class TrialTests
     {
@@ -63,7 +64,7 @@ namespace Automation.Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return testCollections.OrderBy(m => m.DisplayName.EndsWith(".TrialTests") ? 0 : 1);
+            return testCollections.OrderBy(m => m.DisplayName.EndsWith(".TrialTests") ? 0 : m.DisplayName.EndsWith(".ServiceTests") ? 2 : 1);
         }
     }
 }
