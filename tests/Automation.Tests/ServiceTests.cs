@@ -197,5 +197,158 @@ namespace Automation.Tests
                 Directory.SetCurrentDirectory(folder);
             }
         }
+   
+        /// <summary>
+        /// A recurring schedule open all day since a week ago, every day, week or month, with a
+        /// schedule task of its own; configure sets its trigger.
+        /// </summary>
+        static int AddSchedule(int taskID, Action<Schedule> configure, params object[] values)
+        {
+            int scheduleTaskID = RunnerTests.ScheduleTask(taskID, "schedule task", values);
+            using (var db = new AutomationDataContext())
+            {
+                var schedule = new Schedule
+                {
+                    ScheduleName = "trigger",
+                    Recurring = true,
+                    ScheduleTypeID = (byte)ScheduleTypeID.Daily,
+                    RecursEvery = 1,
+                    StartingAt = DateTime.Today,
+                    EndingAt = DateTime.Today.AddDays(1).AddSeconds(-1),
+                    StartDate = DateTime.Today.AddDays(-7),
+                    OccursOnceTime = DateTime.Today,
+                    Created = DateTime.Now
+                };
+                configure(schedule);
+                schedule.TaskSchedules.Add(new TaskSchedule { ScheduleTaskID = scheduleTaskID });
+                db.Schedules.InsertOnSubmit(schedule);
+                db.SubmitChanges();
+            }
+            return scheduleTaskID;
+        }
+
+        static List<RunLog> Runs(int scheduleTaskID)
+        {
+            using (var db = new AutomationDataContext())
+            {
+                return db.RunLogs.Where(m => m.ScheduleTaskID == scheduleTaskID).ToList();
+            }
+        }
+
+        static Action<Schedule> OnceADay(Action<Schedule> more)
+        {
+            return s => { s.OccursOnceADay = true; s.OccursOnceTime = DateTime.Now.AddSeconds(-30); more(s); };
+        }
+
+        static Action<Schedule> Every(ScheduleTimeTypeID unit, int number, TimeSpan sinceLastRun)
+        {
+            return s => { s.OccursEveryTimeTypeID = (byte)unit; s.OccursEveryNumber = number; s.LastScheduleRun = DateTime.Now - sinceLastRun; };
+        }
+
+        [Fact]
+        public void SchedulesQueueRunsWhenTheirTriggerIsDue()
+        {
+            int taskID = RunnerTests.ExecTask("Scheduled", "unused");
+            DateTime today = DateTime.Today;
+            int weekday = today.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)today.DayOfWeek;
+            var due = new[]
+            {
+                AddSchedule(taskID, s => { s.Recurring = false; s.OnetimeAccuranceDatetime = DateTime.Now.AddMinutes(-1); }),
+                AddSchedule(taskID, OnceADay(s => { })),
+                AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Weekly; typeof(Schedule).GetProperty(today.DayOfWeek.ToString()).SetValue(s, true); })),
+                AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Monthly; s.DayOfMonth = (byte)today.Day; })),
+                AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Monthly; s.TheDay = true; s.DayTypeID = (byte)weekday; s.DayOrderID = (byte)((today.Day - 1) / 7 + 1); })),
+                AddSchedule(taskID, Every(ScheduleTimeTypeID.hour, 2, TimeSpan.FromHours(2))),
+                AddSchedule(taskID, Every(ScheduleTimeTypeID.minute, 5, TimeSpan.FromMinutes(5))),
+                AddSchedule(taskID, Every(ScheduleTimeTypeID.second, 12, TimeSpan.FromSeconds(13)))
+            };
+            var notDue = new[]
+            {
+                AddSchedule(taskID, s => { s.Recurring = false; s.OnetimeAccuranceDatetime = DateTime.Now.AddHours(1); }),
+                AddSchedule(taskID, OnceADay(s => s.OccursOnceTime = DateTime.Now.AddMinutes(-5))),
+                AddSchedule(taskID, OnceADay(s => s.ScheduleTypeID = (byte)ScheduleTypeID.Weekly)),
+                AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Monthly; s.DayOfMonth = (byte)(today.Day % 28 + 1); })),
+                AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Daily; s.RecursEvery = 2; s.StartDate = today.AddDays(-1); })),
+                AddSchedule(taskID, Every(ScheduleTimeTypeID.hour, 2, TimeSpan.FromHours(1))),
+                AddSchedule(taskID, Every(ScheduleTimeTypeID.minute, 5, TimeSpan.FromMinutes(3))),
+                AddSchedule(taskID, Every(ScheduleTimeTypeID.second, 12, TimeSpan.FromSeconds(7)))
+            };
+
+            new SchedulesToRun().Update();
+
+            Assert.All(due, id => Assert.Single(Runs(id)));
+            Assert.All(notDue, id => Assert.Empty(Runs(id)));
+            var run = Runs(due[0]).Single();
+            Assert.Equal((byte)StatusID.Submitted, run.StatusID);
+            Assert.True(run.Scheduled);
+
+            new SchedulesToRun().Update();
+            Assert.Single(Runs(due[0]));
+            Assert.Single(Runs(due[1]));
+        }
+
+        [Fact]
+        public void ScheduledRunsGetTheirScheduleParameterValues()
+        {
+            string script = RunnerTests.Script("values.sh", "true\n");
+            int taskID = RunnerTests.ExecTask("Valued", script);
+            int first = AddSchedule(taskID, s => { s.Recurring = false; s.OnetimeAccuranceDatetime = DateTime.Now.AddMinutes(-1); }, script, "first-value");
+            int second = AddSchedule(taskID, s => { s.Recurring = false; s.OnetimeAccuranceDatetime = DateTime.Now.AddMinutes(-1); }, script, "second-value");
+
+            new SchedulesToRun().Update();
+
+            using (var db = new AutomationDataContext())
+            {
+                Func<int, string> value = id => db.RunParameters.Single(m => m.RunLog.ScheduleTaskID == id && m.TaskParameter.ObjectMemberName == "first").ParameterXml;
+                Assert.Equal(Foundation.Common.Serialization.SerializeToString("first-value"), value(first));
+                Assert.Equal(Foundation.Common.Serialization.SerializeToString("second-value"), value(second));
+            }
+        }
+
+        [Fact]
+        public void CleanupKeepsTheNewestRunsAndCancelsOrphans()
+        {
+            ClearQueue();
+            int taskID = Task("Retained");
+            int otherTask = Task("Other");
+            var kept = new List<long>();
+            for (int i = 0; i < 5; i++) kept.Add(Submit(taskID, PriorityID.Normal, StatusID.Completed));
+            long other = Submit(otherTask, PriorityID.Normal, StatusID.Completed);
+            using (var db = new AutomationDataContext())
+            {
+                db.ExecuteCommand(string.Format(SettingsService.CleanUpRunLogCommand, 3));
+                Assert.Equal(kept.Skip(2), db.RunLogs.Where(m => m.TaskID == taskID).Select(m => m.RunID).OrderBy(m => m).ToList());
+                Assert.True(db.RunLogs.Any(m => m.RunID == other));
+            }
+
+            int gone;
+            using (var process = System.Diagnostics.Process.Start("true"))
+            {
+                process.WaitForExit();
+                gone = process.Id;
+            }
+            long orphan = Submit(taskID, PriorityID.Normal, StatusID.Running);
+            using (var db = new AutomationDataContext())
+            {
+                db.RunLogs.Single(m => m.RunID == orphan).ProcessID = gone;
+                db.SubmitChanges();
+            }
+            var settings = new SettingsService();
+            string options = settings.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, 1, null);
+            options = settings.SetOptionXML(SettingStructure.Task.Column.ExecutablePath, "/bin/sleep", options);
+            long sleeping = TestEnvironment.Queue(AddTask("Sleeping", "service.sleeping", options, null, Parameter("seconds", ParameterDataTypeID.String)), "30");
+            using (var runner = StartTask(sleeping, null, TaskHost.Value))
+            {
+                WaitFor(() => Reload(sleeping).Output?.Contains("Run executable") == true, 30);
+
+                new UpdateTasks().CancelOrphanTaks();
+
+                var canceled = Reload(orphan);
+                Assert.Equal((byte)StatusID.Failed, canceled.StatusID);
+                Assert.Contains("Task was canceled. Cannot find process for the task.", canceled.Output);
+                Assert.Equal((byte)StatusID.Running, Reload(sleeping).StatusID);
+                runner.Kill();
+            }
+        }
     }
 }
