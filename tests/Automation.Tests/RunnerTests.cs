@@ -29,11 +29,19 @@ namespace Automation.Tests
             int taskID = TaskID(SettingsService.LoadTaskFilesContractName);
             byte[] content = File.ReadAllBytes(Path.Combine(RunnerFolder, "AddIns/Automation.Catalogs.dll"));
             var files = new List<TaskFile> { new TaskFile { FileName = "Automation.Catalogs.dll", Content = content, ContentLenght = content.Length } };
-            long runID = new Tasks().Add(taskID, (byte)PriorityID.Admin, "load", new List<DataParameter>
+            var parameters = new List<DataParameter>
             {
                 new DataParameter { ParameterID = ParameterID(taskID, "fileStreams"), ValueBytes = Serialization.SerializeToBinary(files) },
                 new DataParameter { ParameterID = ParameterID(taskID, "categoryName"), Value = Serialization.SerializeToString("Samples") }
-            });
+            };
+            RunTask(new Tasks().Add(taskID, (byte)PriorityID.Admin, "load", parameters));
+            // A second upload of the catalog adds the parameters its registered tasks lack.
+            using (var db = new AutomationDataContext())
+            {
+                db.TaskParameters.DeleteAllOnSubmit(db.TaskParameters.Where(m => m.Task.ContractName == HelloWorldContract));
+                db.SubmitChanges();
+            }
+            long runID = new Tasks().Add(taskID, (byte)PriorityID.Admin, "reload", parameters);
             RunTask(runID);
             return runID;
         });

@@ -122,12 +122,12 @@ namespace Automation.Foundation.AdminTasks
                         // unchanged and rows no longer declared are not removed.
                         foreach (var parameter in task.ParameterInfos)
                         {
-                            // A new parameter gets its TaskID when the change is submitted.
                             var dbParameter = dataContext.TaskParameters.SingleOrDefault(m => m.TaskID == dbTask.TaskID && m.ObjectMemberName == parameter.ObjectName);
                             if (dbParameter == null)
                             {
                                 var prm = new Data.TaskParameter
                                 {
+                                    TaskID = dbTask.TaskID,
                                     ObjectMemberName = parameter.ObjectName,
                                     ParameterName = parameter.ParameterName == null ? parameter.ObjectName : parameter.ParameterName,
                                     Required = parameter.Required,
