@@ -25,25 +25,6 @@ namespace Automation.Tests
             return TestEnvironment.Queue(TaskID(contractName), values);
         }
 
-        static RunLog AddRun(int taskID, StatusID status, DateTime queued, int? processID = null)
-        {
-            using (var db = new AutomationDataContext())
-            {
-                var log = new RunLog { TaskID = taskID, StatusID = (byte)status, PriorityID = (byte)PriorityID.Normal, QueueTime = queued, ProcessID = processID };
-                db.RunLogs.InsertOnSubmit(log);
-                db.SubmitChanges();
-                return log;
-            }
-        }
-
-        static RunLog Reload(long runID)
-        {
-            using (var db = new AutomationDataContext())
-            {
-                return db.RunLogs.SingleOrDefault(m => m.RunID == runID);
-            }
-        }
-
         [Fact]
         public void TaskLoadWritesOneFileIntoAddIns()
         {
@@ -78,9 +59,9 @@ namespace Automation.Tests
         public void LogCleanupDeletesFinishedRunsOlderThanTheDays()
         {
             int taskID = TaskID("Automation.Foundation.AdminTasks.LogCleanup");
-            var old = AddRun(taskID, StatusID.Completed, DateTime.Now.AddDays(-40));
-            var oldRunning = AddRun(taskID, StatusID.Queued, DateTime.Now.AddDays(-40));
-            var recent = AddRun(taskID, StatusID.Failed, DateTime.Now.AddDays(-10));
+            var old = AddRun(taskID, StatusID.Completed, queued: DateTime.Now.AddDays(-40));
+            var oldRunning = AddRun(taskID, StatusID.Queued, queued: DateTime.Now.AddDays(-40));
+            var recent = AddRun(taskID, StatusID.Failed, queued: DateTime.Now.AddDays(-10));
 
             var log = RunTask(Queue("Automation.Foundation.AdminTasks.LogCleanup", 30));
 
@@ -121,10 +102,7 @@ namespace Automation.Tests
         [Fact]
         public void KillRunningTaskEndsTheRunsProcessTree()
         {
-            var settings = new SettingsService();
-            string options = settings.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, 1, null);
-            options = settings.SetOptionXML(SettingStructure.Task.Column.ExecutablePath, "/bin/sleep", options);
-            long runID = TestEnvironment.Queue(AddTask("Sleeper", "exec.sleeper", options, null, Parameter("seconds", ParameterDataTypeID.String)), "120");
+            long runID = QueueSleeper("Sleeper", 120);
             var runner = StartTask(runID, null, TaskHost.Value);
             List<int> tree = new List<int>();
             for (int i = 0; i < 100 && tree.Count == 0; i++)
@@ -148,13 +126,7 @@ namespace Automation.Tests
         [Fact]
         public void DeleteOrphansFailsRunsWithoutAProcess()
         {
-            int gone;
-            using (var process = System.Diagnostics.Process.Start("true"))
-            {
-                process.WaitForExit();
-                gone = process.Id;
-            }
-            var orphan = AddRun(TaskID("Automation.Foundation.AdminTasks.DeleteOrphans"), StatusID.Running, DateTime.Now, gone);
+            var orphan = AddRun(TaskID("Automation.Foundation.AdminTasks.DeleteOrphans"), StatusID.Running, processID: EndedProcessID());
 
             var log = RunTask(Queue("Automation.Foundation.AdminTasks.DeleteOrphans"));
 

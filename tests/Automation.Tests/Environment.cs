@@ -121,10 +121,54 @@ namespace Automation.Tests
             {
                 process.WaitForExit(120000);
             }
+            return Reload(runID);
+        }
+
+        public static RunLog Reload(long runID)
+        {
             using (var db = new AutomationDataContext())
             {
                 return db.RunLogs.SingleOrDefault(m => m.RunID == runID);
             }
+        }
+
+        /// <summary>
+        /// Adds a run row directly, as the interface's pages do; rows added one after another have
+        /// distinct queue times.
+        /// </summary>
+        public static RunLog AddRun(int taskID, StatusID status, PriorityID priority = PriorityID.Normal, DateTime? queued = null, int? processID = null)
+        {
+            using (var db = new AutomationDataContext())
+            {
+                var log = new RunLog { TaskID = taskID, StatusID = (byte)status, PriorityID = (byte)priority, QueueTime = queued ?? DateTime.Now, ProcessID = processID };
+                db.RunLogs.InsertOnSubmit(log);
+                db.SubmitChanges();
+                System.Threading.Thread.Sleep(20);
+                return log;
+            }
+        }
+
+        /// <summary>
+        /// The ID of a process that has ended.
+        /// </summary>
+        public static int EndedProcessID()
+        {
+            using (var process = Process.Start("true"))
+            {
+                process.WaitForExit();
+                return process.Id;
+            }
+        }
+
+        /// <summary>
+        /// Queues a run of an executable task that sleeps for the given seconds.
+        /// </summary>
+        public static long QueueSleeper(string name, int seconds)
+        {
+            var settings = new SettingsService();
+            string options = settings.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, 1, null);
+            options = settings.SetOptionXML(SettingStructure.Task.Column.ExecutablePath, "/bin/sleep", options);
+            return Queue(AddTask(name, "exec." + name, options, null, Parameter("seconds", ParameterDataTypeID.String)), seconds.ToString());
         }
 
         public static int TaskID(string contractName)

@@ -26,14 +26,6 @@ namespace Automation.Tests
 
         static readonly string Service = Path.Combine(Root, "001_AutomationService/service.sh");
 
-        static RunLog Reload(long runID)
-        {
-            using (var db = new AutomationDataContext())
-            {
-                return db.RunLogs.Single(m => m.RunID == runID);
-            }
-        }
-
         static void WaitFor(Func<bool> done, int seconds)
         {
             for (int i = 0; i < seconds * 5 && !done(); i++) System.Threading.Thread.Sleep(200);
@@ -100,14 +92,7 @@ namespace Automation.Tests
 
         static long Submit(int taskID, PriorityID priority, StatusID status = StatusID.Submitted)
         {
-            using (var db = new AutomationDataContext())
-            {
-                var log = new RunLog { TaskID = taskID, PriorityID = (byte)priority, StatusID = (byte)status, QueueTime = DateTime.Now };
-                db.RunLogs.InsertOnSubmit(log);
-                db.SubmitChanges();
-                System.Threading.Thread.Sleep(20);
-                return log.RunID;
-            }
+            return AddRun(taskID, status, priority).RunID;
         }
 
         static int Task(string name, bool pooled = false, int pools = 0, string machine = null)
@@ -321,22 +306,8 @@ namespace Automation.Tests
                 Assert.True(db.RunLogs.Any(m => m.RunID == other));
             }
 
-            int gone;
-            using (var process = System.Diagnostics.Process.Start("true"))
-            {
-                process.WaitForExit();
-                gone = process.Id;
-            }
-            long orphan = Submit(taskID, PriorityID.Normal, StatusID.Running);
-            using (var db = new AutomationDataContext())
-            {
-                db.RunLogs.Single(m => m.RunID == orphan).ProcessID = gone;
-                db.SubmitChanges();
-            }
-            var settings = new SettingsService();
-            string options = settings.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, 1, null);
-            options = settings.SetOptionXML(SettingStructure.Task.Column.ExecutablePath, "/bin/sleep", options);
-            long sleeping = TestEnvironment.Queue(AddTask("Sleeping", "service.sleeping", options, null, Parameter("seconds", ParameterDataTypeID.String)), "30");
+            long orphan = AddRun(taskID, StatusID.Running, processID: EndedProcessID()).RunID;
+            long sleeping = QueueSleeper("Sleeping", 30);
             using (var runner = StartTask(sleeping, null, TaskHost.Value))
             {
                 WaitFor(() => Reload(sleeping).Output?.Contains("Run executable") == true, 30);
