@@ -145,11 +145,11 @@ namespace Automation.Service
                                 }
                             }
 
-                            // The check is strict and counts status 2 runs from the first pass
-                            // too, so one run more than availableTasks can be taken. HIGH priority
-                            // runs never stop the loop. Because of the ordering, only
-                            // lower-priority runs that follow can hit the break.
-                            if (submittedTasks.Count() > availableTasks && task.PriorityID != (int)Foundation.Data.PriorityID.High)
+                            // Status 2 runs from the first pass count too, so no more than
+                            // availableTasks runs are taken. HIGH priority runs never stop the
+                            // loop. Because of the ordering, only lower-priority runs that follow
+                            // can hit the break.
+                            if (submittedTasks.Count() >= availableTasks && task.PriorityID != (int)Foundation.Data.PriorityID.High)
                             {
                                 break;
                             }

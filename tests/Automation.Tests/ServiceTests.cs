@@ -110,19 +110,19 @@ namespace Automation.Tests
         }
 
         [Fact]
-        public void ProcessManagerTakesHighPriorityFirstAndStopsPastTheLimit()
+        public void ProcessManagerTakesHighPriorityFirstAndHoldsTheLimit()
         {
             ClearQueue();
             int taskID = Task("Limited");
             long normal1 = Submit(taskID, PriorityID.Normal), normal2 = Submit(taskID, PriorityID.Normal), normal3 = Submit(taskID, PriorityID.Normal);
             long high = Submit(taskID, PriorityID.High);
+            Settings.Default.MaxProcesses = 2;
+
+            Assert.Equal(new[] { high, normal1 }, new ProcessManager().GetSubmittedTasks(0).Select(m => m.RunID).ToList());
+
+            Assert.Equal(new[] { high }, new ProcessManager().GetSubmittedTasks(2).Select(m => m.RunID).ToList());
             long queued = Submit(taskID, PriorityID.Low, StatusID.Queued);
-            Settings.Default.MaxProcesses = 3;
-
-            var taken = new ProcessManager().GetSubmittedTasks(1).Select(m => m.RunID).ToList();
-
-            Assert.Equal(new[] { queued, high, normal1 }, taken);
-            Assert.Equal(new[] { queued, high }, new ProcessManager().GetSubmittedTasks(3).Select(m => m.RunID).ToList());
+            Assert.Equal(new[] { queued, high }, new ProcessManager().GetSubmittedTasks(1).Select(m => m.RunID).ToList());
         }
 
         [Fact]
