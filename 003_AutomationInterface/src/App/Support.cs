@@ -526,7 +526,7 @@ namespace Automation.Interface.App
                 // though the end date may still be appended.
                 switch (schedule.ScheduleTypeID)
                 {
-                    case (byte)ScheduleType.Daily:
+                    case (byte)ScheduleTypeID.Daily:
                         {
                             name = "Daily";
 
@@ -536,7 +536,7 @@ namespace Automation.Interface.App
 
                             break;
                         }
-                    case (byte)ScheduleType.Weekly:
+                    case (byte)ScheduleTypeID.Weekly:
                         {
                             name = "Weekly";
 
@@ -588,7 +588,7 @@ namespace Automation.Interface.App
 
                             break;
                         }
-                    case (byte)ScheduleType.Monthly:
+                    case (byte)ScheduleTypeID.Monthly:
                         {
                             name = "Monthly";
 
@@ -601,79 +601,79 @@ namespace Automation.Interface.App
                                 // Each check assigns and does not append, so at most one order
                                 // word applies; an unmatched DayOrderID leaves it empty, and the
                                 // text starts with the day word.
-                                if (schedule.DayOrderID == (byte)DayTypeType.Last)
+                                if (schedule.DayOrderID == (byte)ScheduleDayOrderID.last)
                                 {
                                     w = "last";
                                 }
 
-                                if (schedule.DayOrderID == (byte)DayTypeType.First)
+                                if (schedule.DayOrderID == (byte)ScheduleDayOrderID.first)
                                 {
                                     w = "first";
                                 }
 
-                                if (schedule.DayOrderID == (byte)DayTypeType.Second)
+                                if (schedule.DayOrderID == (byte)ScheduleDayOrderID.second)
                                 {
                                     w = "second";
                                 }
 
-                                if (schedule.DayOrderID == (byte)DayTypeType.Third)
+                                if (schedule.DayOrderID == (byte)ScheduleDayOrderID.third)
                                 {
                                     w = "third";
                                 }
 
-                                if (schedule.DayOrderID == (byte)DayTypeType.Fourth)
+                                if (schedule.DayOrderID == (byte)ScheduleDayOrderID.fourth)
                                 {
                                     w = "fourth";
                                 }
 
                                 // The day word is appended, for example second plus Tuesday gives
                                 // "second Tuesday"; an unmatched DayTypeID adds nothing.
-                                if (schedule.DayTypeID == (byte)DayType.Mon)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Monday)
                                 {
                                     w += " Monday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Tue)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Tuesday)
                                 {
                                     w += " Tuesday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Wed)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Wednesday)
                                 {
                                     w += " Wednesday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Thu)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Thursday)
                                 {
                                     w += " Thursday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Fri)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Friday)
                                 {
                                     w += " Friday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Sat)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Saturday)
                                 {
                                     w += " Saturday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Sun)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.Sunday)
                                 {
                                     w += " Sunday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Day)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.day)
                                 {
                                     w += " day";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Weekday)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.weekday)
                                 {
                                     w += " weekday";
                                 }
 
-                                if (schedule.DayTypeID == (byte)DayType.Weekend)
+                                if (schedule.DayTypeID == (byte)ScheduleDayTypeID.weekendDay)
                                 {
                                     w += " weekend";
                                 }
@@ -725,19 +725,19 @@ namespace Automation.Interface.App
                 // text like "Every 5 (s) between ...".
                 switch (s.OccursEveryTimeTypeID)
                 {
-                    case (byte)OccursEveryTimeType.Hours:
+                    case (byte)ScheduleTimeTypeID.hour:
                         {
                             occ = "hour";
 
                             break;
                         }
-                    case (byte)OccursEveryTimeType.Minutes:
+                    case (byte)ScheduleTimeTypeID.minute:
                         {
                             occ = "minute";
 
                             break;
                         }
-                    case (byte)OccursEveryTimeType.Seconds:
+                    case (byte)ScheduleTimeTypeID.second:
                         {
                             occ = "second";
 

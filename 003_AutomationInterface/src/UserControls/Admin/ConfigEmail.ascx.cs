@@ -52,7 +52,7 @@ namespace Automation.Interface.UserControls.Admin
             cbEnableSsl.Checked = email.EnableSsl;
             // The password is stored encrypted and is decrypted only when one exists; a null
             // password shows as an empty box.
-            rtbPassword.Text = email.Password == null ? string.Empty : Common.Encryption.Decrypt(email.Password);
+            rtbPassword.Text = email.Password == null ? string.Empty : Foundation.Common.Encryption.Decrypt(email.Password);
             rtbDefaultfromEmail.Text = settings.GetSetting<string>(SettingStructure.Application.Column.EmailDefaultFrom);
             rtbDefaultToEmail.Text = settings.GetSetting<string>(SettingStructure.Application.Column.EmailDefaultTo);
             rtbDefaultErrorEmail.Text = settings.GetSetting<string>(SettingStructure.Application.Column.EmailDefaultToError);
@@ -148,19 +148,19 @@ namespace Automation.Interface.UserControls.Admin
             mail.EnableSsl = cbEnableSsl.Checked;           
             // Only the password is encrypted by the page itself; the whole setting is also saved
             // as Encrypted.
-            mail.Password = Common.Encryption.Encrypt(rtbPassword.Text, true);
+            mail.Password = Foundation.Common.Encryption.Encrypt(rtbPassword.Text, true);
 
             // Addresses use the Encrypted key type, subjects use Protected, and the task-log flag
             // and footer use AppKey.
-            settings.SetSetting(SettingStructure.Application.Column.EmailSettings, mail, SettingKeyType.Encrypted);
-            settings.SetSetting(SettingStructure.Application.Column.EmailDefaultFrom, rtbDefaultfromEmail.Text, SettingKeyType.Encrypted);
-            settings.SetSetting(SettingStructure.Application.Column.EmailDefaultTo, rtbDefaultToEmail.Text, SettingKeyType.Encrypted);
-            settings.SetSetting(SettingStructure.Application.Column.EmailDefaultToError, rtbDefaultErrorEmail.Text, SettingKeyType.Encrypted);
-            settings.SetSetting(SettingStructure.Application.Column.EmailStartSubject, rtbDefaultStartSubject.Text, SettingKeyType.Protected);
-            settings.SetSetting(SettingStructure.Application.Column.EmailSuccessSubject, rtbDefaultSuccessSubject.Text, SettingKeyType.Protected);
-            settings.SetSetting(SettingStructure.Application.Column.EmailFailureSubject, rtbDefaultFailureSubject.Text, SettingKeyType.Protected);
-            settings.SetSetting(SettingStructure.Application.Column.NoTaskLog, cbNoTaskLog.Checked, SettingKeyType.AppKey);
-            settings.SetSetting(SettingStructure.Application.Column.EmailFooter, tbEmailFooter.Text, SettingKeyType.AppKey);
+            settings.SetSetting(SettingStructure.Application.Column.EmailSettings, mail, SettingKeyType.SMTP);
+            settings.SetSetting(SettingStructure.Application.Column.EmailDefaultFrom, rtbDefaultfromEmail.Text, SettingKeyType.SMTP);
+            settings.SetSetting(SettingStructure.Application.Column.EmailDefaultTo, rtbDefaultToEmail.Text, SettingKeyType.SMTP);
+            settings.SetSetting(SettingStructure.Application.Column.EmailDefaultToError, rtbDefaultErrorEmail.Text, SettingKeyType.SMTP);
+            settings.SetSetting(SettingStructure.Application.Column.EmailStartSubject, rtbDefaultStartSubject.Text, SettingKeyType.EmailSubject);
+            settings.SetSetting(SettingStructure.Application.Column.EmailSuccessSubject, rtbDefaultSuccessSubject.Text, SettingKeyType.EmailSubject);
+            settings.SetSetting(SettingStructure.Application.Column.EmailFailureSubject, rtbDefaultFailureSubject.Text, SettingKeyType.EmailSubject);
+            settings.SetSetting(SettingStructure.Application.Column.NoTaskLog, cbNoTaskLog.Checked, SettingKeyType.General);
+            settings.SetSetting(SettingStructure.Application.Column.EmailFooter, tbEmailFooter.Text, SettingKeyType.General);
 
             using (AutomationDataContext context = new AutomationDataContext(ConnString.Automation))
             {

@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using Telerik.Web.UI;
 using Automation.Foundation;
+using Task = Automation.Foundation.Data.Task;
 
 namespace Automation.Interface.UserControls.Admin
 {
@@ -89,7 +90,7 @@ namespace Automation.Interface.UserControls.Admin
 
                 // delete user settings
                 SettingsService service = new SettingsService();
-                service.DeleteSettingSet(SettingSet.UserSettings, selectedUserID);
+                service.DeleteSettingSet(SettingSet.User, selectedUserID);
 
                 rgUsers.Rebind();
                 lblError.Text = string.Empty;
@@ -157,7 +158,7 @@ namespace Automation.Interface.UserControls.Admin
             // if current user is the same as selected and
             // if he is Admin and 
             // he tries to change his role to a non-admin role cannot proceed
-            if (userInfo.UserID == userID && userInfo.IsInRole(RoleID.Administrator) && rcbRole.SelectedItem.Text.ToLower().Contains("admin")==false)
+            if (userInfo.UserID == userID && userInfo.IsInRole(RoleID.Admin) && rcbRole.SelectedItem.Text.ToLower().Contains("admin")==false)
             {
                 lblError.Text = "Admin user cannot change role for himself";
                 return;

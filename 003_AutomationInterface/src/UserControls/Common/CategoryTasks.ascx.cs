@@ -104,7 +104,7 @@ namespace Automation.Interface.UserControls.Common
                 // SuperUsers and Administrators see every task in the category; the filters here
                 // match FillCategories so the two lists agree.
                 var tasks = 
-                    (!userInfo.IsInRole(RoleID.SuperUsers) && !userInfo.IsInRole(RoleID.Administrators)) 
+                    (!userInfo.IsInRole(RoleID.Developer) && !userInfo.IsInRole(RoleID.Admin)) 
                         ? 
                         ( ShowAllTasks 
                             ? 
@@ -132,7 +132,7 @@ namespace Automation.Interface.UserControls.Common
 
         private void FillCategories()
         {
-            if (!userInfo.IsInRole(RoleID.SuperUsers) && !userInfo.IsInRole(RoleID.Administrators))
+            if (!userInfo.IsInRole(RoleID.Developer) && !userInfo.IsInRole(RoleID.Admin))
             {
                 rcbCategory.DataSource = 
                     ShowAllTasks ?
@@ -238,7 +238,7 @@ namespace Automation.Interface.UserControls.Common
             // gets remembered for the new category; First throws if the category has no visible
             // task.
             int taskID = 
-                (!userInfo.IsInRole(RoleID.SuperUsers) && !userInfo.IsInRole(RoleID.Administrators))
+                (!userInfo.IsInRole(RoleID.Developer) && !userInfo.IsInRole(RoleID.Admin))
                 ? 
                         (
                         ShowAllTasks

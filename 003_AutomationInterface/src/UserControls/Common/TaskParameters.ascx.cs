@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using Automation.Foundation;
 using Automation.Foundation.Common;
 using Automation.Foundation.Data;
-using Automation.Foundation.Tasks;
 using Telerik.Web.UI;
 
 namespace Automation.Interface.UserControls.Common

@@ -116,7 +116,7 @@ namespace Automation.Interface.UserControls.Develop
             if (parameters.Count > 1)
             {
                 var myparameter = dataContext.TaskParameters.Single(m => m.ParameterID == ParameterID);
-                myparameter.InterfaceTypeID = (short)InterfaceTypes.PickList;
+                myparameter.InterfaceTypeID = (short)InterfaceType.DropDown;
                 dataContext.SubmitChanges();
             }
 
@@ -125,9 +125,9 @@ namespace Automation.Interface.UserControls.Develop
             if (parameters.Count <= 1)
             {
                 var myparameter = dataContext.TaskParameters.Single(m => m.ParameterID == ParameterID);
-                if (myparameter.InterfaceTypeID == (short)InterfaceTypes.PickList)
+                if (myparameter.InterfaceTypeID == (short)InterfaceType.DropDown)
                 {
-                    myparameter.InterfaceTypeID = (short)InterfaceTypes.Default; // default
+                    myparameter.InterfaceTypeID = (short)InterfaceType.TextBox; // default
                     dataContext.SubmitChanges();
                 }
             }
@@ -150,37 +150,36 @@ namespace Automation.Interface.UserControls.Develop
             Object parsedValue = null;
             bool isParsed = false;
 
-            // DateTime and DateWithTimeZone values are kept as plain strings without parsing. Any
+            // DateTime values are kept as plain strings without parsing. Any
             // type not listed leaves isParsed false and is rejected.
             switch (DataTypeID)
             {
-                case (short)DataTypes.DateTime:
-                case (short)DataTypes.DateWithTimeZone:
-                case (short)DataTypes.String:
+                case (short)ParameterDataTypeID.Datetime:
+                case (short)ParameterDataTypeID.String:
                     parsedValue = value.Trim().ToString();
                     isParsed = true;
                     break;
-                case (short)DataTypes.Int:
+                case (short)ParameterDataTypeID.Int:
                     int intvalue;
                     isParsed = Int32.TryParse(value.ToString(), out intvalue);
                     parsedValue = intvalue;
                     break;
-                case (short)DataTypes.Double:
+                case (short)ParameterDataTypeID.Double:
                     Double doublevalue;
                     isParsed = Double.TryParse(value.ToString(), out doublevalue);
                     parsedValue = doublevalue;
                     break;
-                case (short)DataTypes.Long:
+                case (short)ParameterDataTypeID.Long:
                     Int64 longvalue;
                     isParsed = Int64.TryParse(value.ToString(), out longvalue);
                     parsedValue = longvalue;
                     break;
-                case (short)DataTypes.Byte:
+                case (short)ParameterDataTypeID.Byte:
                     byte bytevalue;
                     isParsed = byte.TryParse(value.ToString(), out bytevalue);
                     parsedValue = bytevalue;
                     break;
-                case (short)DataTypes.Short:
+                case (short)ParameterDataTypeID.Short:
                     short shortvalue;
                     isParsed = short.TryParse(value.ToString(), out shortvalue);
                     parsedValue = shortvalue;

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 
 // Upload Telerik AJAX controls
 using Telerik.Web.UI;
+using Task = Automation.Foundation.Data.Task;
 
 
 namespace Automation.Interface.UserControls.Develop

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static Automation.Foundation.Data.Lookups;
 using Automation.Interface.Design.templates;
+using Task = Automation.Foundation.Data.Task;
 
 namespace Automation.Interface.UserControls.Develop
 {
@@ -30,7 +31,7 @@ namespace Automation.Interface.UserControls.Develop
                     {
                         // Each parameter's DataTypeID must have exactly one lookup entry, or
                         // Single throws.
-                        SnippetParameter snippetParam = new SnippetParameter() { parameterMemberName = myParam.ObjectMemberName, parameterDataType = ParameterDataTypes.Single(m => m.DataTypeID == myParam.DataTypeID).DataType };
+                        SnippetParameter snippetParam = new SnippetParameter() { parameterMemberName = myParam.ObjectMemberName, parameterDataType = ParameterDataTypes.Single(m => m.DataTypeID == myParam.DataTypeID).DataTypeName };
 
                         string attributeFormatted = "[Parameter]";
                         string formatNameOnly = "[Parameter(\"{0}\")]";

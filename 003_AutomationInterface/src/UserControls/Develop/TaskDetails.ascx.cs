@@ -76,7 +76,7 @@ namespace Automation.Interface.UserControls.Develop
                 rcbCategory.Visible = false;
                 blCategory.Visible = false;
                 rcbDefaultPriority.SelectedValue = Lookups.Priorities.FirstOrDefault(m => m.Default).PriorityID.ToString();
-                rcbTaskType.SelectedValue = ((int)TaskType.Task).ToString();
+                rcbTaskType.SelectedValue = ((int)TaskType.Executable).ToString();
                 GetDefaultSettings();
                 cbNoTaskLog.Checked = settingsService.GetSetting<bool>(SettingStructure.Application.Column.NoTaskLog, SettingStructure.Application.Default.NoTaskLog);
                 tbEmailFooter.Text = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailFooter, SettingStructure.Application.Default.EmailFooter);
@@ -122,7 +122,7 @@ namespace Automation.Interface.UserControls.Develop
             rtbEmailStartSubject.Enabled = cbChecked;
             rtbEmailSuccessSubject.Enabled = cbChecked;
             rtbEmailFailureSubject.Enabled = cbChecked;
-            rcbDefaultPriority.SelectedValue = settingsService.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, (int)Priorities.Medium).ToString();
+            rcbDefaultPriority.SelectedValue = settingsService.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, (int)PriorityID.Normal).ToString();
 
             if (cbChecked)
             {
@@ -192,17 +192,17 @@ namespace Automation.Interface.UserControls.Develop
                 lblError.Text = "Please input MEF contract name string";
                 return;
             }
-            if (rcbTaskType.SelectedValue == ((int)TaskType.Task).ToString() && rtbExecutablePath.Text.Trim() == string.Empty)
+            if (rcbTaskType.SelectedValue == ((int)TaskType.Executable).ToString() && rtbExecutablePath.Text.Trim() == string.Empty)
             {
                 lblError.Text = "Please input program, executable, script full path";
                 return;
             }
-            if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString() && rtbApiUrl.Text.Trim() == string.Empty)
+            if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString() && rtbApiUrl.Text.Trim() == string.Empty)
             {
                 lblError.Text = "Please enter API endpoint URL";
                 return;
             }
-            if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString() && (!rtbApiUrl.Text.StartsWith("http://") && !rtbApiUrl.Text.StartsWith("https://")))
+            if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString() && (!rtbApiUrl.Text.StartsWith("http://") && !rtbApiUrl.Text.StartsWith("https://")))
             {
                 lblError.Text = "Please enter API endpoint URL with http:// or https://";
                 return;
@@ -269,11 +269,11 @@ namespace Automation.Interface.UserControls.Develop
 
                     newTask.TaskOptionsXml = settingsService.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, Convert.ToInt32(rcbTaskType.SelectedValue), newTask.TaskOptionsXml);
                     
-                    if (rcbTaskType.SelectedValue == ((int)TaskType.Task).ToString())
+                    if (rcbTaskType.SelectedValue == ((int)TaskType.Executable).ToString())
                     {
                         newTask.TaskOptionsXml = settingsService.SetOptionXML(SettingStructure.Task.Column.ExecutablePath, rtbExecutablePath.Text, newTask.TaskOptionsXml);
                     }
-                    else if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString())
+                    else if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString())
                     {
                         newTask.TaskOptionsXml = settingsService.SetOptionXML(SettingStructure.Task.Column.ApiUrl, rtbApiUrl.Text, newTask.TaskOptionsXml);
                     }
@@ -299,34 +299,34 @@ namespace Automation.Interface.UserControls.Develop
                         settingsService.SetSetting(SettingSet.Task, newTaskID, SettingStructure.Task.Column.AccountSettings, accountSetting);
                     }
 
-                    if (rcbTaskType.SelectedValue == ((int)TaskType.Task).ToString())
+                    if (rcbTaskType.SelectedValue == ((int)TaskType.Executable).ToString())
                     {
                         // Add task parameter (args)
                         var argument_parameter = new TaskParameter
                         {
                             TaskID = newTaskID,
-                            DataTypeID = (int)DataType.String,
+                            DataTypeID = (int)ParameterDataTypeID.String,
                             ObjectMemberName = "arguments",
                             ParameterName = "Arguments",
                             Required = false,
-                            InterfaceTypeID = (short)InterfaceType.Textbox
+                            InterfaceTypeID = (short)InterfaceType.TextBox
                         };
                         dataContext.TaskParameters.InsertOnSubmit(argument_parameter);
                     }
 
                     TaskParameter argument_param_method = new TaskParameter();
 
-                    if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString())
+                    if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString())
                     {
                         // Add task parameters for API
                         argument_param_method = new TaskParameter
                         {
                             TaskID = newTaskID,
-                            DataTypeID = (int)DataType.String,
+                            DataTypeID = (int)ParameterDataTypeID.String,
                             ObjectMemberName = "Method",
                             ParameterName = "Method",
                             Required = true,
-                            InterfaceTypeID = (short)InterfaceType.RadComboBox,
+                            InterfaceTypeID = (short)InterfaceType.DropDown,
                         };
 
                         dataContext.TaskParameters.InsertOnSubmit(argument_param_method);
@@ -334,11 +334,11 @@ namespace Automation.Interface.UserControls.Develop
                         var argument_param_other = new TaskParameter
                         {
                             TaskID = newTaskID,
-                            DataTypeID = (int)DataType.StringPassword,
+                            DataTypeID = (int)ParameterDataTypeID.String,
                             ObjectMemberName = "Authorization",
                             ParameterName = "Authorization",
                             Required = false,
-                            InterfaceTypeID = (short)InterfaceType.RadComboBox,
+                            InterfaceTypeID = (short)InterfaceType.DropDown,
                         };
 
                         dataContext.TaskParameters.InsertOnSubmit(argument_param_other);
@@ -346,11 +346,11 @@ namespace Automation.Interface.UserControls.Develop
                         argument_param_other = new TaskParameter
                         {
                             TaskID = newTaskID,
-                            DataTypeID = (int)DataType.Int,
+                            DataTypeID = (int)ParameterDataTypeID.Int,
                             ObjectMemberName = "Timeout",
                             ParameterName = "Timeout (s)",
                             Required = false,
-                            InterfaceTypeID = (short)InterfaceType.Textbox
+                            InterfaceTypeID = (short)InterfaceType.TextBox
                         };
 
                         dataContext.TaskParameters.InsertOnSubmit(argument_param_other);
@@ -360,7 +360,7 @@ namespace Automation.Interface.UserControls.Develop
                     // Commit task and parameters
                     dataContext.SubmitChanges();
 
-                    if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString())
+                    if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString())
                     {
                         List<ParameterItem> pickItems = settingsService.GetSetting(SettingSet.Parameter, argument_param_method.ParameterID,
                             SettingStructure.Parameter.Column.PickList, new List<ParameterItem>());
@@ -373,7 +373,7 @@ namespace Automation.Interface.UserControls.Develop
                             SettingStructure.Parameter.Column.PickList, pickItems);
 
                         var method_param = dataContext.TaskParameters.Single(m => m.ParameterID == argument_param_method.ParameterID);
-                        method_param.InterfaceTypeID = (short)InterfaceType.ApiPickList;
+                        method_param.InterfaceTypeID = (short)InterfaceType.DropDown;
                         dataContext.SubmitChanges();
                     }
                 }
@@ -401,11 +401,11 @@ namespace Automation.Interface.UserControls.Develop
 
                     task.TaskOptionsXml = settingsService.SetOptionXML(SettingStructure.Task.Column.TaskTypeID, Convert.ToInt32(rcbTaskType.SelectedValue), task.TaskOptionsXml);
 
-                    if (rcbTaskType.SelectedValue == ((int)TaskType.Task).ToString())
+                    if (rcbTaskType.SelectedValue == ((int)TaskType.Executable).ToString())
                     {
                         task.TaskOptionsXml = settingsService.SetOptionXML(SettingStructure.Task.Column.ExecutablePath, rtbExecutablePath.Text, task.TaskOptionsXml);
                     }
-                    else if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString())
+                    else if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString())
                     {
                         task.TaskOptionsXml = settingsService.SetOptionXML(SettingStructure.Task.Column.ApiUrl, rtbApiUrl.Text, task.TaskOptionsXml);
                     }
@@ -458,13 +458,13 @@ namespace Automation.Interface.UserControls.Develop
         {
             settingsService.SetSetting(SettingSet.Task, taskID,
                 SettingStructure.Task.Column.EmailStartSubject, rtbEmailStartSubject.Text,
-                SettingKeyType.TaskFullName);
+                SettingKeyType.EmailSubject);
             settingsService.SetSetting(SettingSet.Task, taskID,
                 SettingStructure.Task.Column.EmailSuccessSubject, rtbEmailSuccessSubject.Text,
-                SettingKeyType.TaskFullName);
+                SettingKeyType.EmailSubject);
             settingsService.SetSetting(SettingSet.Task, taskID,
                 SettingStructure.Task.Column.EmailFailureSubject, rtbEmailFailureSubject.Text,
-                SettingKeyType.TaskFullName);
+                SettingKeyType.EmailSubject);
         }
 
         protected void btnCancel_Click(object sender, EventArgs e)
@@ -497,7 +497,7 @@ namespace Automation.Interface.UserControls.Develop
 
         void TypeOfDbServerControlsEnabled()
         {
-            if (rcbTaskType.SelectedValue == ((int)TaskType.Task).ToString())
+            if (rcbTaskType.SelectedValue == ((int)TaskType.Executable).ToString())
             {
                 lbContractName.Visible = false;
                 rtbContractName.Visible = false;
@@ -506,7 +506,7 @@ namespace Automation.Interface.UserControls.Develop
                 lbExecutablePath.Visible = true;
                 rtbExecutablePath.Visible = true;
             }
-            else if (rcbTaskType.SelectedValue == ((int)TaskType.WebPageAPI).ToString())
+            else if (rcbTaskType.SelectedValue == ((int)TaskType.API).ToString())
             {
                 lbContractName.Visible = false;
                 rtbContractName.Visible = false;

@@ -9,6 +9,7 @@ using Automation.Foundation.Data;
 using Automation.Foundation;
 using Automation.Foundation.Common;
 using Telerik.Web.UI;
+using Task = Automation.Foundation.Data.Task;
 
 namespace Automation.Interface.UserControls.Develop
 {
@@ -90,11 +91,11 @@ namespace Automation.Interface.UserControls.Develop
                   m.DataTypeID,
                   m.ParameterID,
                   m.InterfaceTypeID,
-                  Pickable = m.InterfaceTypeID == (int)ParameterInterfaceType.TextBox || m.InterfaceTypeID == (int)ParameterInterfaceType.Password || m.InterfaceTypeID == (int)ParameterInterfaceType.MultiLineText || m.InterfaceTypeID == (int)ParameterInterfaceType.Integer,
-                  PickListAction = settings.Exists(SettingSet.Parameters, m.ParameterID, SettingStructure.Parameter.Column.PickList) ? "Edit" : "Add",
-                  ItemCount = settings.Exists(SettingSet.Parameters, m.ParameterID, SettingStructure.Parameter.Column.PickList) ? settings.GetSetting<List<ParameterItem>>(SettingSet.Parameters, m.ParameterID, SettingStructure.Parameter.Column.PickList).Count.ToString() : String.Empty,
-                  NoItems = settings.Exists(SettingSet.Parameters, m.ParameterID, SettingStructure.Parameter.Column.PickList) && (settings.GetSetting<List<ParameterItem>>(SettingSet.Parameters, m.ParameterID, SettingStructure.Parameter.Column.PickList).Count < 1),
-                  Locked = settings.GetSetting<int>(SettingSet.Parameters, m.ParameterID, SettingStructure.Parameter.Column.ParameterType, 0) != 0
+                  Pickable = m.InterfaceTypeID == (int)InterfaceType.TextBox || m.InterfaceTypeID == (int)InterfaceType.Secret || m.InterfaceTypeID == (int)InterfaceType.TextArea || m.InterfaceTypeID == (int)InterfaceType.DropDown,
+                  PickListAction = settings.Exists(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList) ? "Edit" : "Add",
+                  ItemCount = settings.Exists(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList) ? settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList).Count.ToString() : String.Empty,
+                  NoItems = settings.Exists(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList) && (settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList).Count < 1),
+                  Locked = settings.GetSetting<int>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.ParameterType, 0) != 0
               })).ToList();
 
             rgParameters.DataSource = parameters;
@@ -134,7 +135,7 @@ namespace Automation.Interface.UserControls.Develop
                 short interfaceTypeID = (short)item.GetDataKeyValue("InterfaceTypeID");
                 PlaceHolder container = (PlaceHolder)e.Item.FindControl("phTextMode");
 
-                if (interfaceTypeID == (short)ParameterInterfaceType.TextBox || interfaceTypeID == (short)ParameterInterfaceType.MultiLineText || interfaceTypeID == (short)ParameterInterfaceType.Password)
+                if (interfaceTypeID == (short)InterfaceType.TextBox || interfaceTypeID == (short)InterfaceType.TextArea || interfaceTypeID == (short)InterfaceType.Secret)
                 {
                     RadComboBox dropDownList = new RadComboBox();
                     dropDownList.Width = Unit.Point(75);
@@ -147,7 +148,7 @@ namespace Automation.Interface.UserControls.Develop
                     container.Controls.Add(dropDownList);
                 }
 
-                if (interfaceTypeID == (short)ParameterInterfaceType.DropDown)
+                if (interfaceTypeID == (short)InterfaceType.DropDown)
                 {
                     RadLabel lbl = new RadLabel();
                     lbl.Width = Unit.Point(60);
@@ -187,7 +188,7 @@ namespace Automation.Interface.UserControls.Develop
 
                 dataContext.SubmitChanges();
 
-                settings.DeleteSettingColumn(SettingSet.Parameters, ParameterID, SettingStructure.Parameter.Column.PickList);
+                settings.DeleteSettingColumn(SettingSet.Parameter, ParameterID, SettingStructure.Parameter.Column.PickList);
 
                 rgParameters.Rebind();
              }
@@ -242,20 +243,20 @@ namespace Automation.Interface.UserControls.Develop
 
             byte dataTypeID = System.Convert.ToByte(dataType.SelectedValue);
 
-            if ((taskTypeID != (int)TaskTypeEnum.WebApiTask) && (dataTypeID == (int)ParameterDataTypeEnum.HttpHeader))
+            if ((taskTypeID != (int)TaskType.API) && (dataTypeID == (int)ParameterDataTypeID.HttpHeader))
             {
                 lblError.Text = "Task must be of Web API type to add http headers";
                 return;
             }
 
-            if ((dataTypeID == (int)ParameterDataTypeEnum.EnvironmentVariable) &&
+            if ((dataTypeID == (int)ParameterDataTypeID.EnvironmentVariable) &&
                 (objectMemberName.Text.Length > 256))
             {
                 lblError.Text = "Environment variable name must be less than 256 characters";
                 return;
             }
 
-            if (dataTypeID == (int)ParameterDataTypeEnum.EnvironmentVariable)
+            if (dataTypeID == (int)ParameterDataTypeID.EnvironmentVariable)
             {
                 if ((objectMemberName.Text.Trim() == SettingsService.InputFilePathVariableName) ||
                     (objectMemberName.Text.Trim() == SettingsService.OutputFilePathVariableName))
@@ -306,8 +307,8 @@ namespace Automation.Interface.UserControls.Develop
                 return;
             }
 
-            if (settings.GetSetting<List<ParameterItem>>(SettingSet.Parameters, ParameterID, SettingStructure.Parameter.Column.PickList, new List<ParameterItem>()).OrderBy(m => m.ListOrder).Count() > 0 && currentDataTypeID != newDataTypeID
-                && !((new[]{(int)ParameterDataTypeEnum.Boolean, (int)ParameterDataTypeEnum.HttpHeader, (int)ParameterDataTypeEnum.EnvironmentVariable}).Contains(newDataTypeID))) //these types do not have pick list
+            if (settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, ParameterID, SettingStructure.Parameter.Column.PickList, new List<ParameterItem>()).OrderBy(m => m.ListOrder).Count() > 0 && currentDataTypeID != newDataTypeID
+                && !((new[]{(int)ParameterDataTypeID.Bool, (int)ParameterDataTypeID.HttpHeader, (int)ParameterDataTypeID.EnvironmentVariable}).Contains(newDataTypeID))) //these types do not have pick list
             {
                 lblError.Text = "The parameter has items of a different type in default values. Please clear them first.";
                 return;
@@ -345,20 +346,20 @@ namespace Automation.Interface.UserControls.Develop
 
             byte dataTypeID = System.Convert.ToByte(dataType.SelectedValue);
 
-            if ((taskTypeID != (int)TaskTypeEnum.WebApiTask) && (dataTypeID == (int)ParameterDataTypeEnum.HttpHeader))
+            if ((taskTypeID != (int)TaskType.API) && (dataTypeID == (int)ParameterDataTypeID.HttpHeader))
             {
                 lblError.Text = "Task must be of Web API type to add http headers";
                 return;
             }
 
-            if ((dataTypeID == (int)ParameterDataTypeEnum.EnvironmentVariable) &&
+            if ((dataTypeID == (int)ParameterDataTypeID.EnvironmentVariable) &&
                 (objectMemberName.Text.Length > 256))
             {
                 lblError.Text = "Environment variable name must be less than 256 characters";
                 return;
             }
 
-            if (dataTypeID == (int)ParameterDataTypeEnum.EnvironmentVariable)
+            if (dataTypeID == (int)ParameterDataTypeID.EnvironmentVariable)
             {
                 if ((objectMemberName.Text.Trim() == SettingsService.InputFilePathVariableName) ||
                     (objectMemberName.Text.Trim() == SettingsService.OutputFilePathVariableName))
@@ -417,7 +418,7 @@ namespace Automation.Interface.UserControls.Develop
             bool locked = (sender as CheckBox).Checked;
             GridDataItem gridDataItem = ((sender as CheckBox).NamingContainer) as GridDataItem;
             int parameterID = (int)gridDataItem.GetDataKeyValue("ParameterID");
-            settings.SetSetting(SettingSet.Parameters, parameterID, SettingStructure.Parameter.Column.ParameterType, (locked != false) ? 1 : 0);
+            settings.SetSetting(SettingSet.Parameter, parameterID, SettingStructure.Parameter.Column.ParameterType, (locked != false) ? 1 : 0);
         }
 
         protected void rgParameters_RowDrop(object sender, GridDragDropEventArgs e)

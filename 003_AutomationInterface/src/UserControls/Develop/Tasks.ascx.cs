@@ -8,6 +8,7 @@ using Telerik.Web.UI;
 using Automation.Foundation;
 using Automation.Foundation.Data;
 using System.Data;
+using Task = Automation.Foundation.Data.Task;
 
 namespace Automation.Interface.UserControls.Develop
 {
@@ -180,7 +181,7 @@ namespace Automation.Interface.UserControls.Develop
                 // works with each row.
                 foreach (ScheduleTask c in dataContext.ScheduleTasks.Where(m => m.TaskID == taskID).ToList())
                 {
-                    settingsService.DeleteSettingColumn(SettingSet.Schedule, c.ScheduleTaskID, SettingStructure.ScheduleTask.Column.LinkedSchedules);
+                    settingsService.DeleteSettingColumn(SettingSet.ScheduleTask, c.ScheduleTaskID, SettingStructure.ScheduleTask.Column.LinkedSchedules);
                 }
 
                 dataContext.Tasks.DeleteOnSubmit(x);

@@ -10,6 +10,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Telerik.Web.UI;
+using Task = Automation.Foundation.Data.Task;
 
 namespace Automation.Interface.UserControls.History
 {
@@ -51,7 +52,7 @@ namespace Automation.Interface.UserControls.History
       if (logs.Count() == 1)
       {
         RunLog log = logs.Single();
-        if (!userInfo.IsInRole(RoleID.Administrator) && !userInfo.IsInRole(RoleID.SuperUser))
+        if (!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Developer))
         {
           if (!log.Task.TaskUsers.Any(m => m.UserID == userInfo.UserID && m.CanRun))
           {
@@ -60,9 +61,9 @@ namespace Automation.Interface.UserControls.History
             return;
           }
         }
-        if (log.StatusID == (byte)Lookups.Status.Failed || log.StatusID == (byte)Lookups.Status.CompletedWithWarning)
+        if (log.StatusID == (byte)StatusID.Failed)
         {
-          log.StatusID = (byte)Lookups.Status.Submitted;
+          log.StatusID = (byte)StatusID.Submitted;
           log.Output = "Restarted... ";
           log.UserID = userInfo.UserID;
           log.QueueTime = DateTime.Now;
@@ -85,7 +86,7 @@ namespace Automation.Interface.UserControls.History
       {
         Task task = taskQuery.Single();
         Int32 taskId = task.TaskID;
-        if(!userInfo.IsInRole(RoleID.Administrator) && !userInfo.IsInRole(RoleID.SuperUser))
+        if(!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Developer))
         {
           var taskUserQuery = dataContext.RunLogs.Single(m => m.RunID == runID).Task.TaskUsers;
           if(!taskUserQuery.Any(m=>m.UserID == userInfo.UserID && m.CanRun))
@@ -98,7 +99,7 @@ namespace Automation.Interface.UserControls.History
         RunLog newRunLog = new RunLog()
         {
           TaskID = taskId,
-          StatusID = (byte)Lookups.Status.Submitted,
+          StatusID = (byte)StatusID.Submitted,
           RunParameters =
             {
               new RunParameter()
@@ -108,7 +109,7 @@ namespace Automation.Interface.UserControls.History
               }
             },
           QueueTime = DateTime.Now,
-          PriorityID = (byte)Lookups.Priority.ASAP,
+          PriorityID = (byte)PriorityID.Admin,
           UserID = userInfo.UserID,
         };
         dataContext.RunLogs.InsertOnSubmit(newRunLog);
@@ -120,7 +121,7 @@ namespace Automation.Interface.UserControls.History
 
     protected void lbKillSubmittedTask_Click(object sender, EventArgs e)
     {
-      if (!userInfo.IsInRole(RoleID.Administrator) && !userInfo.IsInRole(RoleID.SuperUser))
+      if (!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Developer))
       {
 
         var taskUserQuery = dataContext.RunLogs.Single(m => m.RunID == RunID).Task.TaskUsers;
@@ -134,7 +135,7 @@ namespace Automation.Interface.UserControls.History
       RunLog running = dataContext.RunLogs.FirstOrDefault(m => m.RunID == RunID);
       if (running != null)
       {
-        var submitted = dataContext.RunLogs.Where(m => m.TaskID == running.TaskID && m.StatusID == (byte)Lookups.Status.Submitted);
+        var submitted = dataContext.RunLogs.Where(m => m.TaskID == running.TaskID && m.StatusID == (byte)StatusID.Submitted);
         dataContext.RunLogs.DeleteAllOnSubmit(submitted);
         dataContext.SubmitChanges();
       }
@@ -158,7 +159,7 @@ namespace Automation.Interface.UserControls.History
       (x, y) => new
       {
         ParameterName = x.ParameterName,
-        ParameterXml = (x.InterfaceTypeID == (byte)InterfaceType.MaskedTextBox)? "**********" : x.ParameterXml,
+        ParameterXml = (x.InterfaceTypeID == (byte)InterfaceType.Secret)? "**********" : x.ParameterXml,
         ParameterDataType = y.DataTypeName
       });
 
@@ -196,7 +197,7 @@ namespace Automation.Interface.UserControls.History
 
         if (Request.QueryString["canRestart"] != null && Request.QueryString["canRestart"] == "true")
         {
-          if (!userInfo.IsInRole(RoleID.Administrator) && !userInfo.IsInRole(RoleID.SuperUser))
+          if (!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Developer))
           {
             IQueryable<TaskUser> query = dataContext.TaskUsers.Where(m => m.TaskID == dataContext.RunLogs.Where(a => a.RunID == RunID).Single().TaskID && m.UserID == userInfo.UserID);
 
@@ -219,7 +220,7 @@ namespace Automation.Interface.UserControls.History
 
         if (Request.QueryString["canKill"] != null && Request.QueryString["canKill"] == "true")
         {
-          if (!userInfo.IsInRole(RoleID.Administrator) && !userInfo.IsInRole(RoleID.SuperUser))
+          if (!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Developer))
           {
             IQueryable<TaskUser> query = dataContext.TaskUsers.Where(m => m.TaskID == dataContext.RunLogs.Where(a => a.RunID == RunID).Single().TaskID && m.UserID == userInfo.UserID);
 

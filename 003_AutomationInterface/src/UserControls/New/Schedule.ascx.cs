@@ -230,7 +230,7 @@ namespace Automation.Interface.UserControls.New
                 log.TaskID = scheduleTask.TaskID;
                 log.PriorityID = scheduleTask.PriorityID;
                 log.Comment = scheduleTask.Comment;
-                log.StatusID = (byte)Status.Queued;
+                log.StatusID = (byte)StatusID.Queued;
                 log.QueueTime = DateTime.Now;
                 // Scheduled = false marks this as a run queued by hand rather than by the
                 // scheduler.

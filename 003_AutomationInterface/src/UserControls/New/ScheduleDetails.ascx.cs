@@ -86,7 +86,7 @@ namespace Automation.Interface.UserControls.New
             rcbPriority.DataSource = Lookups.Priorities;
             rcbPriority.DataBind();
 
-            rcbPriority.SelectedValue = settings.GetSetting<int>(SettingSet.TaskDefaults, TaskID, SettingStructure.Task.Column.DefaultPriorityID, 3).ToString();
+            rcbPriority.SelectedValue = settings.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, 3).ToString();
 
             if (ScheduleTaskID == -1 || !scheduledPages.Any())
             {
@@ -112,9 +112,9 @@ namespace Automation.Interface.UserControls.New
             rtbComment.Text = scheduledPage.Comment;
             rcbPriority.SelectedValue = scheduledPage.PriorityID.ToString();
             rcbPriority.Enabled = Lookups.Priorities.Where(m => m.PriorityID == scheduledPage.PriorityID).Single().Admin
-                && (userInfo.IsInRole(RoleID.SuperAdmin) || userInfo.IsInRole(RoleID.Admin)) || !Lookups.Priorities.Where(m => m.PriorityID == scheduledPage.PriorityID).Single().Admin;
+                && (userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Admin)) || !Lookups.Priorities.Where(m => m.PriorityID == scheduledPage.PriorityID).Single().Admin;
 
-            if (rcbPriority.Enabled && (!userInfo.IsInRole(RoleID.SuperAdmin) && !userInfo.IsInRole(RoleID.Admin)))
+            if (rcbPriority.Enabled && (!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Admin)))
             {
                 rcbPriority.Items.Remove(rcbPriority.Items.FindItemByValue("1"));
             }

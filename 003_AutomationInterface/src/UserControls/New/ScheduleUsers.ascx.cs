@@ -104,9 +104,9 @@ namespace Automation.Interface.UserControls.New
         {
             List<ScheduleUser> usersList = new List<ScheduleUser>();
             // With no stored Users setting, the grid binds to an empty list.
-            if (settings.Exists(SettingSet.ScheduleTaskColumn, ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users))
+            if (settings.Exists(SettingSet.ScheduleTask, ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users))
             {
-                List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+                List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users, new List<ScheduleTaskUser>()).ToList();
                 // All users are loaded once and matched in memory rather than queried per entry.
                 // Stored entries whose UserID has no matching user are left out of the grid.
@@ -151,7 +151,7 @@ namespace Automation.Interface.UserControls.New
             {
                 // CommandArgument must parse as an int, or Convert throws.
                 int UserID = Convert.ToInt32(e.CommandArgument);
-                List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+                List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
                 // RemoveAll removes every entry with this UserID, including any duplicates.
                 users.RemoveAll(m => m.UserID == UserID);
@@ -168,11 +168,11 @@ namespace Automation.Interface.UserControls.New
         {
             if (users.Count > 0)
             {
-                settings.SetSetting(SettingSet.ScheduleTaskColumn, ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users, users);
+                settings.SetSetting(SettingSet.ScheduleTask, ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users, users);
             }
             else
             {
-                settings.DeleteSettingColumn(SettingSet.ScheduleTaskColumn, ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
+                settings.DeleteSettingColumn(SettingSet.ScheduleTask, ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
             }
         }
 
@@ -186,7 +186,7 @@ namespace Automation.Interface.UserControls.New
             CheckBox item = (CheckBox)sender;
             int gridItemInde = ((GridDataItem)item.NamingContainer).ItemIndex;
             int UserID = (int)rgUsers.MasterTableView.DataKeyValues[gridItemInde]["UserID"];
-            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
             ScheduleTaskUser user = users.SingleOrDefault(m => m.UserID == UserID);
             if (user != null)
@@ -203,7 +203,7 @@ namespace Automation.Interface.UserControls.New
             CheckBox item = (CheckBox)sender;
             int gridItemInde = ((GridDataItem)item.NamingContainer).ItemIndex;
             int UserID = (int)rgUsers.MasterTableView.DataKeyValues[gridItemInde]["UserID"];
-            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
             ScheduleTaskUser user = users.SingleOrDefault(m => m.UserID == UserID);
             if (user != null)
@@ -220,7 +220,7 @@ namespace Automation.Interface.UserControls.New
             CheckBox item = (CheckBox)sender;
             int gridItemInde = ((GridDataItem)item.NamingContainer).ItemIndex;
             int UserID = (int)rgUsers.MasterTableView.DataKeyValues[gridItemInde]["UserID"];
-            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
             ScheduleTaskUser user = users.SingleOrDefault(m => m.UserID == UserID);
             if (user != null)
@@ -237,7 +237,7 @@ namespace Automation.Interface.UserControls.New
             CheckBox item = (CheckBox)sender;
             int gridItemInde = ((GridDataItem)item.NamingContainer).ItemIndex;
             int UserID = (int)rgUsers.MasterTableView.DataKeyValues[gridItemInde]["UserID"];
-            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users);
             ScheduleTaskUser user = users.SingleOrDefault(m => m.UserID == UserID);
             if (user != null)
@@ -253,7 +253,7 @@ namespace Automation.Interface.UserControls.New
             {
                 return;
             }
-            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTaskColumn,
+            List<ScheduleTaskUser> users = settings.GetSetting<List<ScheduleTaskUser>>(SettingSet.ScheduleTask,
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users, new List<ScheduleTaskUser>());
             int userID = Convert.ToInt32(rcbUsers.SelectedValue);
             // A user already in the list is not added twice, so each UserID appears at most once.

@@ -61,7 +61,7 @@ namespace Automation.Interface.UserControls.New
 
         private void InitPriorities()
         {
-            if (userInfo.IsInRole(RoleID.Administrator) || userInfo.IsInRole(RoleID.SysAdmin))
+            if (userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Admin))
             {
                 rcbPriority.DataSource = Lookups.Priorities;
             }
@@ -77,15 +77,15 @@ namespace Automation.Interface.UserControls.New
             ucTaskParameters.FillGrid(ucCategoryTasks.TaskID);
             lblTaskSubmitted.Text = string.Empty;
 
-            int priorityID= settings.GetSetting<int>(SettingSet.Task, ucCategoryTasks.TaskID, SettingStructure.Task.Column.DefaultPriorityID, Convert.ToInt32(PriorityID.Regular));
+            int priorityID= settings.GetSetting<int>(SettingSet.Task, ucCategoryTasks.TaskID, SettingStructure.Task.Column.DefaultPriorityID, Convert.ToInt32(PriorityID.Normal));
 
-            if (userInfo.IsInRole(RoleID.Administrator) || userInfo.IsInRole(RoleID.SysAdmin))
+            if (userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Admin))
             {
                 rcbPriority.SelectedValue = priorityID.ToString();
             }
             else
             {
-                if (priorityID == Convert.ToInt32(PriorityID.High)) { rcbPriority.SelectedValue = Convert.ToInt32(PriorityID.Regular).ToString(); }
+                if (priorityID == Convert.ToInt32(PriorityID.High)) { rcbPriority.SelectedValue = Convert.ToInt32(PriorityID.Normal).ToString(); }
                 else { rcbPriority.SelectedValue = priorityID.ToString(); }
             }
         }
@@ -103,7 +103,7 @@ namespace Automation.Interface.UserControls.New
                             s.ScheduleTaskName,
                             LastScheduleRun = s.TaskSchedules.First().Schedule.LastScheduleRun,                                
                             s.Enabled,
-                            s.User.Username,
+                            s.User.UserName,
                             s.OptionsJson
                         }).OrderByDescending(m => m.ScheduleTaskID).ToList();
 
@@ -115,7 +115,7 @@ namespace Automation.Interface.UserControls.New
                     ScheduleTaskName = scheduletask.ScheduleTaskName,
                     LastScheduleRun = scheduletask.LastScheduleRun,
                     Enabled = scheduletask.Enabled,
-                    UserName = scheduletask.Username,
+                    UserName = scheduletask.UserName,
                 };
                 scheduleItem.InputName = settings.ExistsOptionJson(SettingStructure.ScheduleTask.Column.Input, scheduletask.OptionsJson) ? "Edit" : "Add";
                 scheduleItems.Add(scheduleItem);

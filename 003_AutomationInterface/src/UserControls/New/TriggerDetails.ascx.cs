@@ -296,7 +296,7 @@ namespace Automation.Interface.UserControls.New
 
 
             /// Determine if the schedule being saved must be a new one, or of an existing one
-            Schedule resultSchedule;
+            Foundation.Data.Schedule resultSchedule;
             if (ScheduleID == -1)
             {
 
@@ -304,7 +304,7 @@ namespace Automation.Interface.UserControls.New
                 var scheduleTask = dataContext.ScheduleTasks.Where(m => m.ScheduleTaskID == ScheduleTaskID).FirstOrDefault();
                 var taskSchedule = new TaskSchedule()
                 {
-                    Schedule = new Schedule() { Created = DateTime.Now, Updated = DateTime.Now }
+                    Schedule = new Foundation.Data.Schedule() { Created = DateTime.Now, Updated = DateTime.Now }
                 };
                 scheduleTask.TaskSchedules.Add(taskSchedule);
 

@@ -9,6 +9,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Telerik.Web.UI;
+using Task = Automation.Foundation.Data.Task;
 
 namespace Automation.Interface.UserControls.Running
 {
@@ -74,7 +75,7 @@ namespace Automation.Interface.UserControls.Running
             // DefaultIfEmpty keeps runs that have no schedule task, so ScheduleTaskName comes out
             // null for them instead of the run being dropped.
             var runs = (from a in dataContext.RunLogs
-                        .Where(m => m.StatusID >= (byte)TaskStatusType.Queued && m.StatusID <= (byte)TaskStatusType.Running)
+                        .Where(m => m.StatusID >= (byte)StatusID.Submitted && m.StatusID <= (byte)StatusID.Running)
                         join p in dataContext.ScheduleTasks on a.ScheduleTaskID equals p.ScheduleTaskID into schedules
                         select new { a.RunID, a.ProcessID, a.QueueTime, UserName = a.User.UserName, ScheduleTaskNames = schedules.DefaultIfEmpty(), a.StatusID, a.Task.TaskName, CategoryName = a.Task.TaskCategory.CategoryName })
                         .SelectMany(m => m.ScheduleTaskNames
@@ -143,7 +144,7 @@ namespace Automation.Interface.UserControls.Running
                     Task selectedContract= contracts.Single();
                     int contractId = selectedContract.TaskID;
                     // See if user has permission to kill the task: admin and power user always can kill, regular users can kill their own tasks
-                    if (!userInfo.IsInRole(RoleID.PowerUser) && !userInfo.IsInRole(RoleID.Administrator))
+                    if (!userInfo.IsInRole(RoleID.Developer) && !userInfo.IsInRole(RoleID.Admin))
                     {
                         // Single throws if the run id is not in RunLogs. A regular user needs
                         // CanRun on the run's task to queue a kill.
@@ -160,14 +161,14 @@ namespace Automation.Interface.UserControls.Running
                     // A stop request is itself a queued run of the kill contract task, with the
                     // target run id passed as its "run_id" parameter.
                     queueEntry.TaskID = contractId;
-                    queueEntry.StatusID = (byte)TaskStatusType.Queued;
+                    queueEntry.StatusID = (byte)StatusID.Queued;
                     queueEntry.RunParameters.Add(new RunParameter()
                     {
                         ParameterID = selectedContract.TaskParameters.SingleOrDefault(m => m.ObjectMemberName == "run_id").ParameterID,
                         ParameterXml = Serialization.SerializeToString(run_id)
                     });
                     queueEntry.QueueTime = DateTime.Now;
-                    queueEntry.PriorityID = (byte)TaskPriorityType.Normal;
+                    queueEntry.PriorityID = (byte)PriorityID.Normal;
                     queueEntry.UserID = userInfo.UserID;
                     dataContext.RunLogs.InsertOnSubmit(queueEntry);
                     dataContext.SubmitChanges();

@@ -57,7 +57,7 @@ namespace Automation.Interface.UserControls.Setup
                 tbxDatabaseName.Text = connectionData.Database;
                 tbxLogin.Text = connectionData.Login;
                 tbxPassword.Text = Encryption.UnprotectString(connectionData.Password);
-                cbUseLocalDB.Checked = connectionData.DbType == (byte)TypeOfDB.LOCAL_DB;
+                cbUseLocalDB.Checked = connectionData.DbType == (byte)DbType.LocalDB;
                 cbTransferDb.Enabled = userInfo.DatabaseExists;
             }
 
@@ -116,12 +116,12 @@ namespace Automation.Interface.UserControls.Setup
                 Database = tbxDatabaseName.Text,
                 Login = tbxLogin.Text,
                 Password = Encryption.ProtectString(tbxPassword.Text),
-                DbType = (byte)TypeOfDB.REMOTE
+                DbType = (byte)DbType.SqlServer
             };
 
             if (cbUseLocalDB.Checked)
             {
-                temp_connectionData.DbType = (byte)TypeOfDB.LOCAL_DB;
+                temp_connectionData.DbType = (byte)DbType.LocalDB;
                 temp_connectionData.LocalDBFilePath = localDbPath;
             }
 
