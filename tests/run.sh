@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
 # Installs what is missing, builds the solution, starts the SQL Server and SMTP stand-ins and
-# runs the tests under Mono.
+# runs the tests under Mono (the web tests start the site with 003_AutomationInterface/site.sh).
 set -euo pipefail
 cd "$(dirname "$0")/.."
-if ! command -v mono >/dev/null || [ ! -x /usr/lib/postgresql/15/bin/initdb ]; then
+if ! command -v mono >/dev/null || [ ! -x /usr/lib/postgresql/15/bin/initdb ] || ! command -v nginx >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null; then
   apt-get update
-  DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete postgresql
+  DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete postgresql nginx mono-fastcgi-server4
 fi
 dotnet build Automation.slnx -nologo -v q
 stubs/SqlServer/start.sh

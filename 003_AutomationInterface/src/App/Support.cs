@@ -342,9 +342,7 @@ namespace Automation.Interface.App
                     }
                     catch (Exception ex)
                     {
-                        // A failure here is written to the console and not added to the returned
-                        // message, so the caller can see success when this table was not copied.
-                        Console.WriteLine(ex.Message);
+                        message += " " + ex.Message;
                     }
                     finally
                     {
@@ -384,7 +382,7 @@ namespace Automation.Interface.App
                   ,[LastScheduleRun]
                   ,[Updated]
                   ,[Created]
-                  ,[OptionsJson]
+                  ,[ScheduleOptionsXml]
                   ,[OptionsJson]
                  FROM [dbo].[nas_Schedules]", sourceConnection);
 

@@ -56,7 +56,7 @@ namespace Automation.Interface.UserControls.Setup
                 tbxServerName.Text = connectionData.Server;
                 tbxDatabaseName.Text = connectionData.Database;
                 tbxLogin.Text = connectionData.Login;
-                tbxPassword.Text = Encryption.UnprotectString(connectionData.Password);
+                tbxPassword.Text = connectionData.Password == null ? string.Empty : Encryption.UnprotectString(connectionData.Password);
                 cbUseLocalDB.Checked = connectionData.DbType == (byte)DbType.LocalDB;
                 cbTransferDb.Enabled = userInfo.DatabaseExists;
             }

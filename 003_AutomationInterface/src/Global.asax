@@ -1,0 +1,1 @@
+<%@ Application Inherits="Automation.Interface.ApplicationEvents" Language="C#" %>

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Automation.Foundation;
+using Automation.Foundation.Data;
+
+namespace Automation.Tests
+{
+    /// <summary>
+    /// The web interface as site.sh starts it, on its own port, for the tests of one class.
+    /// </summary>
+    public class WebSite : IDisposable
+    {
+        public const int Port = 8190;
+        static readonly string Script = Path.Combine(TestEnvironment.Root, "003_AutomationInterface/site.sh");
+
+        public WebSite()
+        {
+            TestEnvironment.Run("bash", Script + " start " + Port, TestEnvironment.Root, 60);
+        }
+
+        public void Dispose()
+        {
+            TestEnvironment.Run("bash", Script + " stop", TestEnvironment.Root, 60);
+        }
+    }
+
+    /// <summary>
+    /// A browser-like client: the user's name in a Basic header, the session cookie, redirects
+    /// followed, and postbacks that send the page's form fields as a browser does.
+    /// </summary>
+    public class Browser
+    {
+        readonly CookieContainer cookies = new CookieContainer();
+        readonly string authorization;
+        public string Url { get; private set; }
+        /// <summary>
+        /// Every URL the last request reached, redirects included.
+        /// </summary>
+        public List<string> Trail { get; } = new List<string>();
+        public string Html { get; private set; }
+        public int Status { get; private set; }
+
+        public Browser(string user)
+        {
+            authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":"));
+        }
+
+        public string Get(string path)
+        {
+            return Send("GET", "http://127.0.0.1:" + WebSite.Port + path, null);
+        }
+
+        public byte[] GetBytes(string path)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers["Authorization"] = authorization;
+                return client.DownloadData("http://127.0.0.1:" + WebSite.Port + path);
+            }
+        }
+
+        /// <summary>
+        /// Posts the current page's form back: target and argument name the event, and fields (by
+        /// control ID) replace the values the page holds; a null value leaves a field out, as an
+        /// unchecked box.
+        /// </summary>
+        public string PostBack(string target, string argument = "", params string[] fields)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input([^>]*)>", RegexOptions.IgnoreCase))
+            {
+                string type = Attribute(m.Groups[1].Value, "type") ?? "text", name = Attribute(m.Groups[1].Value, "name");
+                if (name == null || type == "submit" || type == "image" || type == "button" || type == "file") continue;
+                if ((type == "checkbox" || type == "radio") && !m.Groups[1].Value.Contains("checked")) continue;
+                form[name] = WebUtility.HtmlDecode(Attribute(m.Groups[1].Value, "value") ?? (type == "checkbox" ? "on" : string.Empty));
+            }
+            foreach (Match m in Regex.Matches(Html, "<select([^>]*)>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                Match selected = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>", RegexOptions.IgnoreCase);
+                if (!selected.Success) selected = Regex.Match(m.Groups[2].Value, "<option[^>]*>", RegexOptions.IgnoreCase);
+                if (selected.Success) form[Attribute(m.Groups[1].Value, "name")] = WebUtility.HtmlDecode(Attribute(selected.Value, "value") ?? string.Empty);
+            }
+            foreach (Match m in Regex.Matches(Html, "<textarea([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                form[Attribute(m.Groups[1].Value, "name")] = WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            }
+            form["__EVENTTARGET"] = target == null ? string.Empty : Name(target);
+            form["__EVENTARGUMENT"] = argument;
+            for (int i = 0; i + 1 < fields.Length; i += 2)
+            {
+                if (fields[i + 1] == null) form.Remove(Name(fields[i])); else form[Name(fields[i])] = fields[i + 1];
+            }
+            var body = new StringBuilder();
+            foreach (var field in form) body.Append(body.Length == 0 ? string.Empty : "&").Append(WebUtility.UrlEncode(field.Key)).Append('=').Append(WebUtility.UrlEncode(field.Value));
+            return Send("POST", Url, body.ToString());
+        }
+
+        /// <summary>
+        /// Clicks a button: its name and text go with the form.
+        /// </summary>
+        public string Click(string button, params string[] fields)
+        {
+            string name = Name(button);
+            string text = WebUtility.HtmlDecode(Attribute(Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*>").Value, "value"));
+            var all = new List<string>(fields) { button, text };
+            return PostBack(null, string.Empty, all.ToArray());
+        }
+
+        /// <summary>
+        /// The form name of the control whose ID ends the name, or the name itself.
+        /// </summary>
+        public string Name(string id)
+        {
+            Match m = Regex.Match(Html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"");
+            return m.Success ? m.Groups[1].Value : id;
+        }
+
+        static string Attribute(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\b" + name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase);
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        string Send(string method, string url, string body)
+        {
+            Trail.Clear();
+            for (int hop = 0; hop < 10; hop++)
+            {
+                var request = (HttpWebRequest)WebRequest.Create(url);
+                request.Method = method;
+                request.AllowAutoRedirect = false;
+                request.CookieContainer = cookies;
+                request.Headers["Authorization"] = authorization;
+                if (body != null)
+                {
+                    request.ContentType = "application/x-www-form-urlencoded";
+                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+                }
+                HttpWebResponse response;
+                try { response = (HttpWebResponse)request.GetResponse(); }
+                catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
+                using (response)
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    Url = url;
+                    Trail.Add(url);
+                    Status = (int)response.StatusCode;
+                    Html = reader.ReadToEnd();
+                    string location = response.Headers["Location"];
+                    if (Status < 300 || Status >= 400 || location == null) return Html;
+                    url = new Uri(new Uri(url), location).ToString();
+                    method = "GET";
+                    body = null;
+                }
+            }
+            return Html;
+        }
+    }
+}
