@@ -2,16 +2,16 @@
 # Starts or stops the web interface: Debian's fastcgi-mono-server4 serving the built site root
 # (site/, laid out by `dotnet build`) behind Debian's nginx on 127.0.0.1.
 #   site.sh start [PORT]     (PORT defaults to 8090; the FastCGI server listens on PORT+1)
-#   site.sh stop
+#   site.sh stop [PORT]
 # The code writes its URLs and paths in mixed case (/pages/..., /Pages/..., /design/...); on
 # Windows all reach their files. Here each folder of the site with capitals gets a lower-case link
 # beside it, so /pages/develop/... and /Pages/Develop/... reach the same page.
 set -euo pipefail
 site="$(cd "$(dirname "$0")" && pwd)/site"
-run="${SITE_RUN_DIR:-/tmp/automation-site}"
+port="${2:-8090}"
+run="${SITE_RUN_DIR:-/tmp/automation-site-$port}"
 case "${1:-start}" in
   start)
-    port="${2:-8090}"
     find "$site" -mindepth 1 -type d -not -path "$site/bin*" -name '*[A-Z]*' | while read -r dir; do
       lower="$(dirname "$dir")/$(basename "$dir" | tr 'A-Z' 'a-z')"
       [ -e "$lower" ] || ln -s "$(basename "$dir")" "$lower"

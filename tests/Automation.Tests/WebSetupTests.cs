@@ -23,7 +23,7 @@ namespace Automation.Tests
             return name;
         }
 
-        static void AddUser(string name, RoleID role)
+        internal static void AddUser(string name, RoleID role)
         {
             using (var db = new AutomationDataContext())
             {

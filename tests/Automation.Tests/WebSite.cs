@@ -24,7 +24,7 @@ namespace Automation.Tests
 
         public void Dispose()
         {
-            TestEnvironment.Run("bash", Script + " stop", TestEnvironment.Root, 60);
+            TestEnvironment.Run("bash", Script + " stop " + Port, TestEnvironment.Root, 60);
         }
     }
 
@@ -116,7 +116,33 @@ namespace Automation.Tests
         public string Name(string id)
         {
             Match m = Regex.Match(Html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"");
+            if (!m.Success) m = Regex.Match(Html, "__doPostBack\\((?:'|&#39;)([^'&]*\\$" + Regex.Escape(id) + ")(?:'|&#39;)");
             return m.Success ? m.Groups[1].Value : id;
+        }
+
+        /// <summary>
+        /// The value that the list with the given ID posts for the item with the given text.
+        /// </summary>
+        public string Option(string id, string text)
+        {
+            Match list = Regex.Match(Html, "<select[^>]*name=\"[^\"]*\\$" + Regex.Escape(id) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline);
+            return Regex.Match(list.Groups[1].Value, "<option[^>]*value=\"([^\"]*)\"[^>]*>" + Regex.Escape(text) + "</option>").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// The postback name of the control with the given ID in the grid row that holds a cell
+        /// with the given text.
+        /// </summary>
+        public string Row(string cellText, string id)
+        {
+            foreach (Match row in Regex.Matches(Html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
+            {
+                if (!Regex.IsMatch(row.Value, ">\\s*" + Regex.Escape(cellText) + "\\s*<")) continue;
+                Match m = Regex.Match(row.Value, "__doPostBack\\((?:'|&#39;)([^'&]*\\$" + Regex.Escape(id) + ")(?:'|&#39;)");
+                if (!m.Success) m = Regex.Match(row.Value, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"");
+                if (m.Success) return m.Groups[1].Value;
+            }
+            return null;
         }
 
         static string Attribute(string tag, string name)

@@ -136,7 +136,7 @@ namespace Automation.Interface.UserControls.History
                                                         ScheduleTaskName = b.ScheduleTaskName,
                                                         StatusName = m.StatusName,
                                                         EndTime = m.EndTime
-                                                    }).OrderByDescending(n => n.EndTime));
+                                                    })).OrderByDescending(n => n.EndTime);
         }
 
         #endregion

@@ -79,9 +79,9 @@ namespace Automation.Interface.UserControls.Running
                         join p in dataContext.ScheduleTasks on a.ScheduleTaskID equals p.ScheduleTaskID into schedules
                         select new { a.RunID, a.ProcessID, a.QueueTime, UserName = a.User.UserName, ScheduleTaskNames = schedules.DefaultIfEmpty(), a.StatusID, a.Task.TaskName, CategoryName = a.Task.TaskCategory.CategoryName })
                         .SelectMany(m => m.ScheduleTaskNames
-                            .Select(b => new { m.RunID, m.ProcessID, m.QueueTime, m.UserName, m.StatusID, ScheduleTaskName = b.ScheduleTaskName, m.TaskName, m.CategoryName })
-                            .OrderByDescending(n => n.StatusID)
-                            .OrderByDescending(n => n.QueueTime))
+                            .Select(b => new { m.RunID, m.ProcessID, m.QueueTime, m.UserName, m.StatusID, ScheduleTaskName = b.ScheduleTaskName, m.TaskName, m.CategoryName }))
+                        .OrderByDescending(n => n.StatusID)
+                        .ThenByDescending(n => n.QueueTime)
                         .ToList();
 
             // This is an inner join, so a run whose StatusID has no entry in Lookups.Statuses does
