@@ -49,6 +49,15 @@ namespace Automation.Tests
             authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":"));
         }
 
+        /// <summary>
+        /// A popup of the given page: the same user and session.
+        /// </summary>
+        public Browser(Browser opener)
+        {
+            authorization = opener.authorization;
+            cookies = opener.cookies;
+        }
+
         public string Get(string path)
         {
             return Send("GET", "http://127.0.0.1:" + WebSite.Port + path, null);

@@ -142,6 +142,7 @@ namespace Automation.Interface.UserControls.New
             }
 
             rwSchedules.NavigateUrl = @"/pages/new/ScheduleDetails.aspx?task_id=" + ucCategoryTasks.TaskID.ToString() + "&ScheduleTaskID=" + id;
+            Session["ScheduleTaskID"] = id;
             // VisibleOnPageLoad stays set across postbacks. That is why the delete, submit and
             // ajax handlers reset it, so the window does not reopen.
             rwSchedules.VisibleOnPageLoad = true;
@@ -203,6 +204,7 @@ namespace Automation.Interface.UserControls.New
         protected void btnAddSchedule_Click(object sender, EventArgs e)
         {
             rwSchedules.NavigateUrl = @"/pages/new/ScheduleDetails.aspx?task_id=" + ucCategoryTasks.TaskID.ToString();
+            Session["ScheduleTaskID"] = -1;
             rwSchedules.VisibleOnPageLoad = true;
 
             rwSchedules.Width = Unit.Pixel(900);

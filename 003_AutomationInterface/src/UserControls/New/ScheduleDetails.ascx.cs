@@ -180,8 +180,7 @@ namespace Automation.Interface.UserControls.New
                         scheduledTask.ScheduleTaskParameters.Add(CreateScheduleParameter(item));
                     }
 
-                    if (rtbComment.Text.Trim().Length > 0)
-                        scheduledTask.Comment = rtbComment.Text;
+                    scheduledTask.Comment = rtbComment.Text.Trim().Length > 0 ? rtbComment.Text : null;
 
                     scheduledTask.Enabled = cbEnabled.Checked;
                     scheduledTask.ScheduleTaskName = rtbScheduleName.Text.Trim();
