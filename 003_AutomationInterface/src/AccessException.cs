@@ -79,12 +79,12 @@ namespace Automation.Interface
 			}
 
 
-			if (!lTmpUserInfo.IsInRole(RoleID.Admin) && HttpContext.Current.Request.Path.Contains("/Pages/Admin/"))
+			if (!lTmpUserInfo.IsInRole(RoleID.Admin) && HttpContext.Current.Request.Path.ToLower().Contains("/pages/admin/"))
 			{
 				AccessDeniedRedirect("Access is denied for the current user role.");
 			}
 
-			if (!lTmpUserInfo.IsInRole(RoleID.Developer) && !lTmpUserInfo.IsInRole(RoleID.Admin) && HttpContext.Current.Request.Path.Contains("/Pages/Develop/"))
+			if (!lTmpUserInfo.IsInRole(RoleID.Developer) && !lTmpUserInfo.IsInRole(RoleID.Admin) && HttpContext.Current.Request.Path.ToLower().Contains("/pages/develop/"))
 			{
 				AccessDeniedRedirect("Access is denied for the current user role.");
 			}

@@ -207,8 +207,8 @@ namespace Automation.Interface.UserControls.Develop
             List<ParameterItem> items = settings.GetSetting<List<ParameterItem>>(Automation.Foundation.Data.SettingSet.Parameter, ParameterID, SettingStructure.Parameter.Column.PickList, new List<ParameterItem>());
 
             // Name keeps the trimmed text as typed, and Value holds the parsed object. ListOrder
-            // is assigned when SetParameters renumbers.
-            items.Add(new ParameterItem() { Name = value, Value = parsedValue });
+            // places the item last; SetParameters then renumbers.
+            items.Add(new ParameterItem() { Name = value, Value = parsedValue, ListOrder = items.Count });
 
             SetParameters(items);
 

@@ -110,6 +110,7 @@ namespace Automation.Interface.UserControls.Develop
                 tbEmailFooter.Text = settingsService.GetSetting<string>(SettingSet.Task, TaskID,
                     SettingStructure.Task.Column.EmailFooter, string.Empty);
                 rtbMachineToRun.Text = settingsService.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, task.TaskOptionsXml);
+                rcbDefaultPriority.SelectedValue = settingsService.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, (int)PriorityID.Normal).ToString();
 
                 SetCustomSubjects(cbCustomSubjects.Checked);
                 SetCustomAccount(cbCustomAccount.Checked);
@@ -122,7 +123,6 @@ namespace Automation.Interface.UserControls.Develop
             rtbEmailStartSubject.Enabled = cbChecked;
             rtbEmailSuccessSubject.Enabled = cbChecked;
             rtbEmailFailureSubject.Enabled = cbChecked;
-            rcbDefaultPriority.SelectedValue = settingsService.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, (int)PriorityID.Normal).ToString();
 
             if (cbChecked)
             {
@@ -138,7 +138,7 @@ namespace Automation.Interface.UserControls.Develop
             }
             else
             {
-                GetDefaultSettings();
+                GetDefaultSettings(subjects: true, account: false);
             }
         }
 
@@ -161,23 +161,29 @@ namespace Automation.Interface.UserControls.Develop
             }
             else
             {
-                GetDefaultSettings();
+                GetDefaultSettings(subjects: false, account: true);
             }
         }
 
-        void GetDefaultSettings()
+        void GetDefaultSettings(bool subjects = true, bool account = true)
         {
-            string emailStartSubject = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailStartSubject, SettingStructure.Application.Default.EmailStartSubject);
-            string emailSuccessSubject = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailSuccessSubject, SettingStructure.Application.Default.EmailSuccessSubject);
-            string emailFailureSubject = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailFailureSubject, SettingStructure.Application.Default.EmailFailureSubject);
-            rtbEmailStartSubject.Text = emailStartSubject != null && emailStartSubject.Trim().Length > 0 ? emailStartSubject : SettingStructure.Application.Default.EmailStartSubject;
-            rtbEmailSuccessSubject.Text = emailSuccessSubject != null && emailSuccessSubject.Trim().Length > 0 ? emailSuccessSubject : SettingStructure.Application.Default.EmailSuccessSubject;
-            rtbEmailFailureSubject.Text = emailFailureSubject != null && emailFailureSubject.Trim().Length > 0 ? emailFailureSubject : SettingStructure.Application.Default.EmailFailureSubject;
+            if (subjects)
+            {
+                string emailStartSubject = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailStartSubject, SettingStructure.Application.Default.EmailStartSubject);
+                string emailSuccessSubject = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailSuccessSubject, SettingStructure.Application.Default.EmailSuccessSubject);
+                string emailFailureSubject = settingsService.GetSetting<string>(SettingStructure.Application.Column.EmailFailureSubject, SettingStructure.Application.Default.EmailFailureSubject);
+                rtbEmailStartSubject.Text = emailStartSubject != null && emailStartSubject.Trim().Length > 0 ? emailStartSubject : SettingStructure.Application.Default.EmailStartSubject;
+                rtbEmailSuccessSubject.Text = emailSuccessSubject != null && emailSuccessSubject.Trim().Length > 0 ? emailSuccessSubject : SettingStructure.Application.Default.EmailSuccessSubject;
+                rtbEmailFailureSubject.Text = emailFailureSubject != null && emailFailureSubject.Trim().Length > 0 ? emailFailureSubject : SettingStructure.Application.Default.EmailFailureSubject;
+            }
 
-            RunAccountSetting runAccount = settingsService.GetSetting<RunAccountSetting>(SettingStructure.Application.Column.AccountSettings);
-            rtbLogin.Text = runAccount.Login;
-            rtbPassword.Text = runAccount.Password == null ? string.Empty : Encryption.Decrypt(runAccount.Password, true);
-            rtbDomain.Text = runAccount.Domain;
+            if (account)
+            {
+                RunAccountSetting runAccount = settingsService.GetSetting<RunAccountSetting>(SettingStructure.Application.Column.AccountSettings);
+                rtbLogin.Text = runAccount.Login;
+                rtbPassword.Text = runAccount.Password == null ? string.Empty : Encryption.Decrypt(runAccount.Password, true);
+                rtbDomain.Text = runAccount.Domain;
+            }
         }
 
         protected void btnSubmit_Click(object sender, EventArgs e)
