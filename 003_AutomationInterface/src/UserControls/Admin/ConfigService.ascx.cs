@@ -45,7 +45,7 @@ namespace Automation.Interface.UserControls.Admin
             //perserve other possible settings
             string properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
 
-            properties = settings.SetOptionJson(SettingStructure.Application.Column.MaxProcesses, rntbMaxProcesses.Value, properties);
+            properties = settings.SetOptionJson(SettingStructure.Application.Column.MaxProcesses, Convert.ToInt32(rntbMaxProcesses.Value), properties);
             // Seconds are turned back into milliseconds; for example, 2.5 gives 2500. A cast of an
             // empty value throws.
             properties = settings.SetOptionJson(SettingStructure.Application.Column.PollingFrequencyMS, (int)(rntbPollingF.Value * 1000), properties);

@@ -86,9 +86,8 @@ namespace Automation.Interface.UserControls.Admin
 
             byte[] newImageBytes = picture.ImageToBytes(newImage);
 
-            // The content type is saved next to the bytes so the handler can serve the image with
-            // the right type.
-            settings.SetSetting(SettingStructure.Application.Column.CustomImageContentType, type);
+            // ImageToBytes writes a PNG, so that is the type the handler serves the bytes with.
+            settings.SetSetting(SettingStructure.Application.Column.CustomImageContentType, "image/png");
 
             settings.SetSetting(SettingStructure.Application.Column.CustomImage, newImageBytes);
 

@@ -1,0 +1,21 @@
+using System;
+using System.Linq;
+using Telerik.Web.UI;
+
+namespace Automation.Interface.Pages.Admin
+{
+    /// <summary>
+    /// Hosts the service settings; highlights the "Admin" item in the master page's menu.
+    /// </summary>
+    public class ConfigService : System.Web.UI.Page
+    {
+        protected global::Automation.Interface.UserControls.Admin.ConfigService ConfigService1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            RadMenu rmNavigate = (RadMenu)Page.Master.FindControl("rmNavigate");
+            // First throws if no menu item has this exact text.
+            rmNavigate.Items.First(m => m.Text == "Admin").Selected = true;
+        }
+    }
+}
