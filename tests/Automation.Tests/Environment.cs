@@ -63,6 +63,12 @@ namespace Automation.Tests
             return name;
         }
 
+        public static void WaitFor(Func<bool> done, int seconds)
+        {
+            for (int i = 0; i < seconds * 5 && !done(); i++) System.Threading.Thread.Sleep(200);
+            Xunit.Assert.True(done());
+        }
+
         public static string Run(string file, string arguments, string folder, int seconds)
         {
             var info = new ProcessStartInfo(file, arguments) { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };

@@ -16,30 +16,13 @@ namespace Automation.Tests
     /// <summary>
     /// The Admin pages (users, e-mail, service, design, product information) through HTTP.
     /// </summary>
-    public class WebAdminTests : IClassFixture<WebAdminTests.Site>
+    public class WebAdminTests : IClassFixture<WebRunningHistoryTests.Site>
     {
-        public class Site : WebSite
-        {
-            public readonly string Name = Create();
-
-            public Site()
-            {
-                WebSetupTests.AddUser("alice", RoleID.Admin);
-                WebSetupTests.AddUser("bob", RoleID.User);
-            }
-        }
-
         static readonly string SiteScript = Path.Combine(Root, "003_AutomationInterface/site.sh");
         static readonly string Service = Path.Combine(Root, "001_AutomationService/service.sh");
         // A 1x1 GIF.
         static readonly byte[] Gif = Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAIBRAA7");
         readonly SettingsService settings = new SettingsService();
-
-        static void WaitFor(Func<bool> done, int seconds)
-        {
-            for (int i = 0; i < seconds * 5 && !done(); i++) System.Threading.Thread.Sleep(200);
-            Assert.True(done());
-        }
 
         static User Find(string name)
         {
@@ -56,31 +39,6 @@ namespace Automation.Tests
         static string RowHtml(string html, string cell)
         {
             return Regex.Match(html, "<tr[^>]*>(?:(?!</tr>).)*>\\s*" + Regex.Escape(cell) + "\\s*<(?:(?!</tr>).)*", RegexOptions.Singleline).Value;
-        }
-
-        /// <summary>Posts the Design page's form with a file in fuPicture and btnUpload clicked, as a
-        /// browser sends a multipart form.</summary>
-        static string Upload(Browser browser, string fileName, string contentType, byte[] content)
-        {
-            string boundary = "----WebAdminTests" + Guid.NewGuid().ToString("N");
-            var body = new MemoryStream();
-            Action<string> write = s => { byte[] b = Encoding.UTF8.GetBytes(s); body.Write(b, 0, b.Length); };
-            Action<string, string> field = (name, value) => write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
-            foreach (Match m in Regex.Matches(browser.Html, "<input[^>]*type=\"hidden\"[^>]*>"))
-            {
-                field(Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value));
-            }
-            field(browser.Name("btnUpload"), "Upload");
-            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + browser.Name("fuPicture") + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
-            body.Write(content, 0, content.Length);
-            write("\r\n--" + boundary + "--\r\n");
-            var request = (HttpWebRequest)WebRequest.Create(browser.Url);
-            request.Method = "POST";
-            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("alice:"));
-            request.ContentType = "multipart/form-data; boundary=" + boundary;
-            using (var stream = request.GetRequestStream()) body.WriteTo(stream);
-            using (var response = request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
         }
 
         [Fact]
@@ -248,7 +206,7 @@ namespace Automation.Tests
             Assert.Contains("id=\"RadSkin_Sunset\"", alice.Html);
 
             alice.Get("/Pages/Admin/Design.aspx");
-            Upload(alice, "logo.gif", "image/gif", Gif);
+            alice.Upload("fuPicture", "logo.gif", "image/gif", Gif, "btnUpload");
             byte[] image;
             string type;
             using (var client = new WebClient())
@@ -278,7 +236,7 @@ namespace Automation.Tests
             var alice = new Browser("alice");
             alice.Get("/Pages/Admin/Design.aspx");
             byte[] before = settings.GetSetting<byte[]>(SettingStructure.Application.Column.CustomImage, null);
-            string html = Upload(alice, "logo.bmp", "image/bmp", Gif);
+            string html = alice.Upload("fuPicture", "logo.bmp", "image/bmp", Gif, "btnUpload");
             Assert.Contains("Please select image file of type jpg, gif or png", html);
             Assert.Equal(before, settings.GetSetting<byte[]>(SettingStructure.Application.Column.CustomImage, null));
         }

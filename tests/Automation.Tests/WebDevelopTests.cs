@@ -324,7 +324,7 @@ namespace Automation.Tests
             var popup = new Browser("admin");
             popup.Get("/pages/develop/UploadFiles.aspx?category_name=Uploads");
             string dll = Path.Combine(Root, "004_AutomationCatalogs/bin/Debug/net48/Automation.Catalogs.dll");
-            Assert.Contains("CloseOnSubmit()", Upload(popup, "RadUploadDll", dll, "btnUpload"));
+            Assert.Contains("CloseOnSubmit()", popup.Upload("RadUploadDll", Path.GetFileName(dll), "application/octet-stream", File.ReadAllBytes(dll), "btnUpload"));
             long run = LastRun(TaskID(SettingsService.LoadTaskFilesContractName));
 
             string service = Path.Combine(Root, "001_AutomationService/service.sh");
@@ -342,31 +342,6 @@ namespace Automation.Tests
             Assert.Equal((byte)StatusID.Completed, Reload(run).StatusID);
             admin.Get("/Pages/Develop/Tasks.aspx");
             Assert.Contains(">Hello World<", admin.Html);
-        }
-
-        /// <summary>
-        /// Posts the page's form as multipart/form-data with one file under the upload's name, as a
-        /// browser does when the button is clicked.
-        /// </summary>
-        static string Upload(Browser b, string uploadID, string file, string button)
-        {
-            string boundary = "----develop" + DateTime.Now.Ticks;
-            var body = new MemoryStream();
-            Action<string> write = s => { byte[] bytes = Encoding.UTF8.GetBytes(s); body.Write(bytes, 0, bytes.Length); };
-            foreach (Match m in Regex.Matches(b.Html, "<input type=\"hidden\" name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
-                write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + m.Groups[1].Value + "\"\r\n\r\n" + WebUtility.HtmlDecode(m.Groups[2].Value) + "\r\n");
-            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + b.Name(button) + "\"\r\n\r\nUpload\r\n");
-            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + b.Name(uploadID) + "\"; filename=\"" + Path.GetFileName(file) + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-            byte[] content = File.ReadAllBytes(file);
-            body.Write(content, 0, content.Length);
-            write("\r\n--" + boundary + "--\r\n");
-            var request = (HttpWebRequest)WebRequest.Create(b.Url);
-            request.Method = "POST";
-            request.ContentType = "multipart/form-data; boundary=" + boundary;
-            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("admin:"));
-            using (var stream = request.GetRequestStream()) body.WriteTo(stream);
-            using (var response = (HttpWebResponse)request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
         }
     }
 }

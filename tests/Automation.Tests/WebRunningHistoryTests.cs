@@ -26,12 +26,6 @@ namespace Automation.Tests
 
         static readonly string Service = Path.Combine(Root, "001_AutomationService/service.sh");
 
-        static void WaitFor(Func<bool> done, int seconds)
-        {
-            for (int i = 0; i < seconds * 5 && !done(); i++) System.Threading.Thread.Sleep(200);
-            Assert.True(done());
-        }
-
         static int UserID(string name)
         {
             using (var db = new AutomationDataContext()) return db.Users.Single(m => m.UserName == name).UserID;

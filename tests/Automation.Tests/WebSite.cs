@@ -60,7 +60,7 @@ namespace Automation.Tests
 
         public string Get(string path)
         {
-            return Send("GET", "http://127.0.0.1:" + WebSite.Port + path, null);
+            return Send("GET", "http://127.0.0.1:" + WebSite.Port + path, null, null);
         }
 
         public byte[] GetBytes(string path)
@@ -105,7 +105,28 @@ namespace Automation.Tests
             }
             var body = new StringBuilder();
             foreach (var field in form) body.Append(body.Length == 0 ? string.Empty : "&").Append(WebUtility.UrlEncode(field.Key)).Append('=').Append(WebUtility.UrlEncode(field.Value));
-            return Send("POST", Url, body.ToString());
+            return Send("POST", Url, Encoding.UTF8.GetBytes(body.ToString()), "application/x-www-form-urlencoded");
+        }
+
+        /// <summary>
+        /// Clicks a button with a file chosen in the given file input: the page's hidden fields,
+        /// the button and the file go as a multipart form, as a browser sends it.
+        /// </summary>
+        public string Upload(string input, string fileName, string contentType, byte[] content, string button)
+        {
+            string boundary = "----AutomationTests" + Guid.NewGuid().ToString("N");
+            var body = new MemoryStream();
+            Action<string> write = s => { byte[] bytes = Encoding.UTF8.GetBytes(s); body.Write(bytes, 0, bytes.Length); };
+            Action<string, string> field = (name, value) => write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
+            {
+                field(Attribute(m.Value, "name"), WebUtility.HtmlDecode(Attribute(m.Value, "value") ?? string.Empty));
+            }
+            field(Name(button), "Upload");
+            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + Name(input) + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
+            body.Write(content, 0, content.Length);
+            write("\r\n--" + boundary + "--\r\n");
+            return Send("POST", Url, body.ToArray(), "multipart/form-data; boundary=" + boundary);
         }
 
         /// <summary>
@@ -160,7 +181,7 @@ namespace Automation.Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
-        string Send(string method, string url, string body)
+        string Send(string method, string url, byte[] body, string contentType)
         {
             Trail.Clear();
             for (int hop = 0; hop < 10; hop++)
@@ -172,9 +193,8 @@ namespace Automation.Tests
                 request.Headers["Authorization"] = authorization;
                 if (body != null)
                 {
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
-                    using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+                    request.ContentType = contentType;
+                    using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
                 }
                 HttpWebResponse response;
                 try { response = (HttpWebResponse)request.GetResponse(); }
