@@ -211,5 +211,21 @@ namespace Automation.Tests
                 Assert.Contains("Every 5 minute(s)", schedule.ScheduleDescription);
             }
         }
+
+        [Fact]
+        public void LoadTaskFilesSubmittedWithACatalogFileInstallsIt()
+        {
+            string dll = System.IO.Path.Combine(Root, "004_AutomationCatalogs/bin/Debug/net48/Automation.Catalogs.dll");
+            var alice = new Browser("alice");
+            alice.Get("/pages/New/SubmitTask.aspx");
+            alice.PostBack("rcbCategory", "", "rcbCategory", alice.Option("rcbCategory", "Administration"));
+            alice.PostBack("rcbTask", "", "rcbTask", alice.Option("rcbTask", "Load Task Files"));
+            alice.Upload(alice.Row("List of Files", "valueControl"), "Automation.Catalogs.dll", "application/octet-stream", System.IO.File.ReadAllBytes(dll), "btnSubmit",
+                alice.Row("Category Name", "valueControl"), "Uploaded");
+            long runID = LastRun(TaskID(SettingsService.LoadTaskFilesContractName));
+            Assert.Contains("Submitted: Run ID = " + runID, alice.Html);
+            Assert.Equal((byte)StatusID.Completed, RunTask(runID).StatusID);
+            using (var db = new AutomationDataContext()) Assert.Contains(db.Tasks, m => m.TaskName == "Hello World" && m.TaskCategory.CategoryName == "Uploaded");
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -79,6 +80,16 @@ namespace Automation.Tests
         /// </summary>
         public string PostBack(string target, string argument = "", params string[] fields)
         {
+            var body = new StringBuilder();
+            foreach (var field in Form(target, argument, fields)) body.Append(body.Length == 0 ? string.Empty : "&").Append(WebUtility.UrlEncode(field.Key)).Append('=').Append(WebUtility.UrlEncode(field.Value));
+            return Send("POST", Url, Encoding.UTF8.GetBytes(body.ToString()), "application/x-www-form-urlencoded");
+        }
+
+        /// <summary>
+        /// The fields a browser posts from the current page, with the event and the given changes.
+        /// </summary>
+        Dictionary<string, string> Form(string target, string argument, string[] fields)
+        {
             var form = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(Html, "<input([^>]*)>", RegexOptions.IgnoreCase))
             {
@@ -103,26 +114,22 @@ namespace Automation.Tests
             {
                 if (fields[i + 1] == null) form.Remove(Name(fields[i])); else form[Name(fields[i])] = fields[i + 1];
             }
-            var body = new StringBuilder();
-            foreach (var field in form) body.Append(body.Length == 0 ? string.Empty : "&").Append(WebUtility.UrlEncode(field.Key)).Append('=').Append(WebUtility.UrlEncode(field.Value));
-            return Send("POST", Url, Encoding.UTF8.GetBytes(body.ToString()), "application/x-www-form-urlencoded");
+            return form;
         }
 
         /// <summary>
-        /// Clicks a button with a file chosen in the given file input: the page's hidden fields,
-        /// the button and the file go as a multipart form, as a browser sends it.
+        /// Clicks a button with a file chosen in the given file input: the page's form, the button
+        /// and the file go as a multipart form, as a browser sends it.
         /// </summary>
-        public string Upload(string input, string fileName, string contentType, byte[] content, string button)
+        public string Upload(string input, string fileName, string contentType, byte[] content, string button, params string[] fields)
         {
             string boundary = "----AutomationTests" + Guid.NewGuid().ToString("N");
             var body = new MemoryStream();
             Action<string> write = s => { byte[] bytes = Encoding.UTF8.GetBytes(s); body.Write(bytes, 0, bytes.Length); };
-            Action<string, string> field = (name, value) => write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
-            foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
+            foreach (var field in Form(null, string.Empty, fields.Concat(new[] { button, ButtonText(button) }).ToArray()))
             {
-                field(Attribute(m.Value, "name"), WebUtility.HtmlDecode(Attribute(m.Value, "value") ?? string.Empty));
+                write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
             }
-            field(Name(button), "Upload");
             write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + Name(input) + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
             body.Write(content, 0, content.Length);
             write("\r\n--" + boundary + "--\r\n");
@@ -134,10 +141,12 @@ namespace Automation.Tests
         /// </summary>
         public string Click(string button, params string[] fields)
         {
-            string name = Name(button);
-            string text = WebUtility.HtmlDecode(Attribute(Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*>").Value, "value"));
-            var all = new List<string>(fields) { button, text };
-            return PostBack(null, string.Empty, all.ToArray());
+            return PostBack(null, string.Empty, fields.Concat(new[] { button, ButtonText(button) }).ToArray());
+        }
+
+        string ButtonText(string button)
+        {
+            return WebUtility.HtmlDecode(Attribute(Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(Name(button)) + "\"[^>]*>").Value, "value"));
         }
 
         /// <summary>

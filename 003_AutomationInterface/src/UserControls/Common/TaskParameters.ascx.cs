@@ -145,6 +145,7 @@ namespace Automation.Interface.UserControls.Common
                 object valueToValidate = null;
                 var valueValidationRes = true;
                 var isFile = false;
+                UploadedFile upload = null;
 
                 var ParameterID = Convert.ToInt32(rgParameters.MasterTableView.DataKeyValues[i]["ParameterID"]);
                 var InterfaceTypeID = (short) rgParameters.MasterTableView.DataKeyValues[i]["InterfaceTypeID"];
@@ -180,6 +181,7 @@ namespace Automation.Interface.UserControls.Common
                         // Only the first upload is used; ItemCreated limits the input to one file.
                         if (uploadedFile.Count > 0)
                         {                            
+                            upload = uploadedFile[0];
                             var st = uploadedFile[0].InputStream;
                             var memStream = new MemoryStream();
                             st.CopyTo(memStream);
@@ -277,11 +279,12 @@ namespace Automation.Interface.UserControls.Common
                             valueToValidate = dataValue;
                             isFile = true;
                             break;
-                          // Marked as a file but carries no content; a null is serialized as its
-                          // bytes.
+                          // A list of files, as the Load Task Files task takes it: the uploaded file,
+                          // or the list stored with the schedule.
                           case 10 :
                             valueValidationRes = true;
-                            valueToValidate = null;
+                            valueToValidate = upload == null ? dataValue : new List<TaskFile> { new TaskFile { FileName = upload.GetName(), FileExtention = upload.GetExtension(),
+                                FileNameWithoutExtension = upload.GetNameWithoutExtension(), ContentType = upload.ContentType, ContentLenght = upload.ContentLength, Content = (byte[])dataValue } };
                             isFile = true;
                             break;
                       }
