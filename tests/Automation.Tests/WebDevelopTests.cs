@@ -230,23 +230,12 @@ namespace Automation.Tests
             dev.PostBack(GridName(dev), "RowDrop:1:0:Above");
             Assert.Equal(first, Parameters(taskID)[0].ParameterID);
 
-            RunnerTests.ScheduleTask(taskID, "param schedule", "s", "f");
-            using (var db = new AutomationDataContext())
-            {
-                var schedule = new Schedule { ScheduleName = "param", ScheduleTypeID = 1, Created = DateTime.Now, OccursOnceTime = DateTime.Now, StartingAt = DateTime.Now, EndingAt = DateTime.Now, ScheduleOptionsXml = "<Options />", OptionsJson = "{}" };
-                schedule.TaskSchedules.Add(new TaskSchedule { ScheduleTaskID = db.ScheduleTasks.Single(m => m.TaskID == taskID).ScheduleTaskID });
-                db.Schedules.InsertOnSubmit(schedule);
-                db.SubmitChanges();
-            }
+            int scheduleTaskID = RunnerTests.ScheduleTask(taskID, "param schedule", "s", "f");
             dev.PostBack(dev.Row("First value", "lbDelete"));
             Assert.Contains("cannot be deleted. Please remove a schedule param schedule first.", dev.Html);
             using (var db = new AutomationDataContext())
             {
-                var scheduleTask = db.ScheduleTasks.Single(m => m.TaskID == taskID);
-                db.Schedules.DeleteAllOnSubmit(scheduleTask.TaskSchedules.Select(m => m.Schedule));
-                db.TaskSchedules.DeleteAllOnSubmit(scheduleTask.TaskSchedules);
-                db.ScheduleTaskParameters.DeleteAllOnSubmit(scheduleTask.ScheduleTaskParameters);
-                db.ScheduleTasks.DeleteOnSubmit(scheduleTask);
+                db.ScheduleTaskParameters.DeleteAllOnSubmit(db.ScheduleTaskParameters.Where(m => m.ScheduleTaskID == scheduleTaskID));
                 db.SubmitChanges();
             }
             dev.PostBack(dev.Row("First value", "lbDelete"));

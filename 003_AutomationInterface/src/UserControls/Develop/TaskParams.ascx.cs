@@ -176,7 +176,7 @@ namespace Automation.Interface.UserControls.Develop
             {
                 int ParameterID = Convert.ToInt32(e.CommandArgument);
 
-                if (dataContext.TaskSchedules.Count(m => m.ScheduleTask.TaskID == TaskID) > 0)
+                if (dataContext.ScheduleTaskParameters.Any(n => n.ParameterID == ParameterID))
                 {
                     string scheduleName = dataContext.ScheduleTaskParameters.Where(n => n.ParameterID == ParameterID).First().ScheduleTask.ScheduleTaskName;
                     lblError.Text = "The parameter has set in the task schedule and cannot be deleted. Please remove a schedule " + scheduleName + " first.";
