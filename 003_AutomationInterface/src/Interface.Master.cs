@@ -45,6 +45,9 @@ namespace Automation.Interface
 			}
 			RadSkinManager1.Skin = lTmpSkin;
 
+			//  Set title
+			lblTitle.Text = lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.CustomTitle);
+
 			//  Set title image
 			ImageLogo.ImageUrl = "~/Design/handler/ShowTitleImage.ashx";
 		}

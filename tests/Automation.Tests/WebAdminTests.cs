@@ -225,6 +225,8 @@ namespace Automation.Tests
             Assert.Equal(image, alice.GetBytes("/Design/handler/ShowTitleImage.ashx"));
             alice.PostBack("lbApplyTitle", "", "rtbTitle", "Night Shift");
             Assert.Equal("Night Shift", settings.GetSetting<string>(SettingStructure.Application.Column.CustomTitle));
+            alice.Get("/Pages/History/Log.aspx");
+            Assert.Matches("lblTitle\"[^>]*>Night Shift<", alice.Html);
             alice.Get("/Pages/Admin/Design.aspx");
             Assert.Contains("value=\"Night Shift\"", alice.Html);
             Assert.Matches("<input[^>]*cbCustomTitleImage\"[^>]*checked", alice.Html);

@@ -133,12 +133,16 @@ namespace Automation.Tests
         public void ConnectingGoesOnToLocalUrlsOnly()
         {
             var browser = new Browser("alice");
-            browser.Get("/Pages/Common/Connecting.aspx?url=" + Uri.EscapeDataString("/Pages/Setup/AccessDenied.aspx?errorMessage=here"));
-            Assert.Contains("here", browser.Html);
-            browser.Get("/Pages/Common/Connecting.aspx?url=" + Uri.EscapeDataString("http://example.com/"));
-            Assert.Contains("Connecting...", browser.Html);
-            browser.Get("/Pages/Common/Connecting.aspx?url=" + Uri.EscapeDataString("//example.com/"));
-            Assert.Contains("Connecting...", browser.Html);
+            foreach (string local in new[] { "/Pages/Setup/AccessDenied.aspx?errorMessage=here", "http://127.0.0.1:" + WebSite.Port + "/Pages/Setup/AccessDenied.aspx" })
+            {
+                browser.Get("/Pages/Common/Connecting.aspx?url=" + Uri.EscapeDataString(local));
+                Assert.Contains("/Pages/Setup/AccessDenied.aspx", browser.Url);
+            }
+            foreach (string other in new[] { "http://example.com/", "//example.com/", "/\\example.com/", "\\example.com/" })
+            {
+                browser.Get("/Pages/Common/Connecting.aspx?url=" + Uri.EscapeDataString(other));
+                Assert.Contains("/Pages/Common/Connecting.aspx", browser.Url);
+            }
         }
 
         [Fact]

@@ -23,8 +23,9 @@ namespace Automation.Interface.Pages.Common
         }
 
         /// <summary>
-        /// Absolute URLs must be http or https and point to the current host. Relative ones must
-        /// not start with "//", "/\" or "\", which browsers treat as another host.
+        /// Absolute URLs must be http or https and point to the current host. A URL starting with "/"
+        /// is relative (Mono reads it as an absolute file URI). Relative ones must not start with
+        /// "//", "/\" or "\", which browsers treat as another host.
         /// </summary>
         private bool IsLocalUrl(string url)
         {
@@ -33,7 +34,7 @@ namespace Automation.Interface.Pages.Common
                 return false;
             }
             Uri absolute;
-            if (Uri.TryCreate(url, UriKind.Absolute, out absolute))
+            if (!url.StartsWith("/") && Uri.TryCreate(url, UriKind.Absolute, out absolute))
             {
                 return (absolute.Scheme == Uri.UriSchemeHttp || absolute.Scheme == Uri.UriSchemeHttps)
                     && string.Equals(absolute.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);
