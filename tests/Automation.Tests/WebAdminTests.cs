@@ -127,15 +127,18 @@ namespace Automation.Tests
             Assert.Equal("web-secret", Encryption.Decrypt(saved.Password));
 
             alice.Get("/Pages/Admin/ConfigEmail.aspx");
-            foreach (string shown in new[] { "value=\"web.sender\"", "value=\"web-secret\"", "value=\"web.errors@example.test\"", "value=\"Web failed [TaskName]\"" })
+            foreach (string shown in new[] { "value=\"web.sender\"", "value=\"web.errors@example.test\"", "value=\"Web failed [TaskName]\"" })
             {
                 Assert.Contains(shown, alice.Html);
             }
+            Assert.DoesNotContain("web-secret", alice.Html);
             Assert.Matches("<input[^>]*cbNoTaskLog\"[^>]*checked", alice.Html);
             Assert.Matches(">(\r?\n)?Regards</textarea>", alice.Html);
 
             alice.Click("btnSendTestEmail");
             Assert.Contains("Test email was sent to default email address", alice.Html);
+            alice.Click("btnSubmit", "tbEmailFooter", "Regards");
+            Assert.Equal("web-secret", Encryption.Decrypt(settings.GetSetting<EmailSetting>(SettingStructure.Application.Column.EmailSettings).Password));
             Assert.Contains(Mails("Test email from Task Automation System"), m => m.Contains("X-Envelope-To: web.to@example.test") && m.Contains("X-Authenticated-User: web.sender"));
 
             alice.PostBack("cbDisableNotifications", "", "cbDisableNotifications", "on");
@@ -191,6 +194,13 @@ namespace Automation.Tests
             string properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
             Assert.Equal(3, settings.GetOptionJson<int>(SettingStructure.Application.Column.MaxProcesses, properties));
             Assert.Equal(2500, settings.GetOptionJson<int>(SettingStructure.Application.Column.PollingFrequencyMS, properties));
+            alice.Click("btnSubmit");
+            properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
+            Assert.Equal(2500, settings.GetOptionJson<int>(SettingStructure.Application.Column.PollingFrequencyMS, properties));
+            alice.Click("btnSubmit", "rntbPollingF", "");
+            Assert.Contains("Updated", alice.Html);
+            properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
+            Assert.Equal(SettingsService.PollingFrequencyMS, settings.GetOptionJson<int>(SettingStructure.Application.Column.PollingFrequencyMS, properties));
             settings.DeleteSettingColumn(SettingSet.Application, 1, SettingStructure.Application.Column.AutomationServiceProperties);
         }
 

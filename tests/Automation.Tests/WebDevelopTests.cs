@@ -138,6 +138,12 @@ namespace Automation.Tests
             Assert.Equal(2, api.PoolsCount);
             Assert.Equal("box1", Settings.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, api.TaskOptionsXml));
             Assert.Equal("svc", Settings.GetSetting<RunAccountSetting>(SettingSet.Task, api.TaskID, SettingStructure.Task.Column.AccountSettings).Login);
+            popup.Get("/pages/develop/TaskDetails.aspx?task_id=" + api.TaskID);
+            Assert.DoesNotContain("value=\"pw\"", popup.Html);
+            popup.Click("btnSubmit", "rtbDomain", "CORP2");
+            var account = Settings.GetSetting<RunAccountSetting>(SettingSet.Task, api.TaskID, SettingStructure.Task.Column.AccountSettings);
+            Assert.Equal("CORP2", account.Domain);
+            Assert.Equal("pw", Foundation.Common.Encryption.Decrypt(account.Password, true));
             var method = Parameters(api.TaskID).Single(m => m.ObjectMemberName == "Method");
             Assert.Equal(new[] { "Method", "Authorization", "Timeout" }, Parameters(api.TaskID).Select(m => m.ObjectMemberName));
             Assert.Equal(5, Settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, method.ParameterID, SettingStructure.Parameter.Column.PickList).Count);
@@ -150,9 +156,12 @@ namespace Automation.Tests
             admin.PostBack("RadAjaxManager1", "ConfirmTrue");
             admin.PostBack(admin.Row("Exec job", "ibOpenTaskDetails"));
             Assert.Contains("/pages/develop/TaskDetails.aspx?task_id=" + exec, admin.Html);
+            AddTask("Exec job 2", "web.develop.twin", null, null);
             popup.Get("/pages/develop/TaskDetails.aspx?task_id=" + exec);
             Assert.Contains("value=\"Exec started\"", popup.Html);
-            popup.Click("btnSubmit", "rtbTaskName", "Exec job 2");
+            popup.Click("btnSubmit", "rtbTaskName", "Exec job 2", "rcbCategory", popup.Option("rcbCategory", "Tests"));
+            Assert.Contains("Please input unique task name for the project", popup.Html);
+            popup.Click("btnSubmit", "rtbTaskName", "Exec job 2", "rcbCategory", popup.Option("rcbCategory", "Develop"));
             Assert.Equal("Exec started", Settings.GetSetting<string>(SettingSet.Task, exec, SettingStructure.Task.Column.EmailStartSubject));
             Assert.Equal((int)PriorityID.High, Settings.GetSetting<int>(SettingSet.Task, exec, SettingStructure.Task.Column.DefaultPriorityID));
 
@@ -279,6 +288,8 @@ namespace Automation.Tests
             Assert.Equal((short)InterfaceType.DropDown, Parameters(taskID)[0].InterfaceTypeID);
             dev.PostBack(dev.Row("11", "lbEdit"));
             dev.PostBack("btnUpdate", "", InForm(dev, "rtbEditValue"), "12");
+            dev.PostBack(dev.Row("9", "lbEdit"));
+            Assert.Contains("Value must be a Int data type", dev.PostBack("btnUpdate", "", InForm(dev, "rtbEditValue"), "nine"));
             dev.PostBack(GridName(dev), "RowDrop:2:0:Above");
             dev.PostBack(dev.Row("7", "lbDelete"));
             var items = Settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, ids[0], SettingStructure.Parameter.Column.PickList).OrderBy(m => m.ListOrder);

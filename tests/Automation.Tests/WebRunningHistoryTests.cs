@@ -84,7 +84,7 @@ namespace Automation.Tests
         public void HistoryListsFinishedRunsRestartsOneAndShowsItsInputAndOutput()
         {
             int taskID = RunnerTests.ExecTask("WebHistory", null);
-            long done = Queue(taskID, RunnerTests.Script("web-ok.sh", "echo result-line > \"$OUTPUT_FILE_PATH\"\n"), "x", "s3cret");
+            long done = Queue(taskID, RunnerTests.Script("web-ok.sh", "echo result-line > \"$OUTPUT_FILE_PATH\"\necho '<b>loud</b>'\n"), "x", "s3cret");
             RunTask(done);
             long failed = Queue(taskID, RunnerTests.Script("web-bad.sh", "echo broken >&2\n"), "y");
             RunTask(failed);
@@ -105,6 +105,7 @@ namespace Automation.Tests
             popup.Get("/pages/history/TaskDetails.aspx?run_id=" + done + "&canRestart=true");
             Assert.Contains("**********", popup.Html);
             Assert.DoesNotContain("s3cret", popup.Html);
+            Assert.Contains("&lt;b&gt;loud&lt;/b&gt;", popup.Html);
             popup.PostBack("lbOpenOutput");
             Assert.Contains("OpenRunInputOutput('" + done + "_OpenOutput')", popup.Html);
             again.PostBack("RadAjaxManager1", done + "_OpenOutput");

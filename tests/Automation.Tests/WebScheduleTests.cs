@@ -70,6 +70,16 @@ namespace Automation.Tests
         public void SubmitQueuesARunWithTheFormsValuesAndRefusesAnEmptyRequiredOne()
         {
             int taskID = FormTask("WebForm");
+            using (var db = new AutomationDataContext())
+            {
+                db.TaskCategories.InsertOnSubmit(new TaskCategory { CategoryName = "Empty" });
+                db.SubmitChanges();
+            }
+            var admin = new Browser("alice");
+            admin.Get("/pages/New/SubmitTask.aspx");
+            admin.PostBack("rcbCategory", "", "rcbCategory", admin.Option("rcbCategory", "Empty"));
+            Assert.EndsWith("/pages/New/SubmitTask.aspx", admin.Url);
+            Assert.Equal(200, admin.Status);
             var alice = Open("/pages/New/SubmitTask.aspx", "WebForm");
             alice.Click("btnSubmit", Values(alice, Script, "", "3"));
             Assert.Contains(">Required<", alice.Html);
@@ -92,6 +102,21 @@ namespace Automation.Tests
             Assert.Equal((byte)PriorityID.Low, log.PriorityID);
             Assert.Equal("from the form", log.Comment);
             Assert.Contains("a note", RunOption(log, "Output"));
+
+            // An optional list left on its blank item gives no value, and a row without an input
+            // gives none either.
+            using (var db = new AutomationDataContext())
+            {
+                db.TaskParameters.Single(m => m.TaskID == taskID && m.ParameterName == "color").DataTypeID = (int)ParameterDataTypeID.Int;
+                db.TaskParameters.Single(m => m.TaskID == taskID && m.ParameterName == "count").InterfaceTypeID = (short)InterfaceType.Empty;
+                db.SubmitChanges();
+            }
+            alice = Open("/pages/New/SubmitTask.aspx", "WebForm");
+            alice.Click("btnSubmit", Values(alice, Script, "blank", "3").Take(6).Concat(new[] { alice.Row("color", "valueControl"), "" }).ToArray());
+            values = Parameters(LastRun(taskID));
+            Assert.Equal("blank", values["note"]);
+            Assert.False(values.ContainsKey("color") && values["color"] != null);
+            Assert.False(values.ContainsKey("count") && values["count"] != null);
         }
 
         [Fact]
@@ -126,8 +151,14 @@ namespace Automation.Tests
             var reopened = new Browser(schedule);
             reopened.Get("/pages/new/ScheduleDetails.aspx?task_id=" + taskID);
             Assert.Contains("value=\"Nightly\"", reopened.Html);
+            Assert.DoesNotContain("pw1", reopened.Html);
             reopened.Click("btnSchedule", "rtbComment", "");
             using (var db = new AutomationDataContext()) Assert.Null(db.ScheduleTasks.Single(m => m.ScheduleTaskID == scheduleTaskID).Comment);
+            using (var db = new AutomationDataContext())
+            {
+                var password = db.ScheduleTaskParameters.Single(m => m.ScheduleTaskID == scheduleTaskID && m.TaskParameter.ParameterName == "password");
+                Assert.Equal("pw1", new DataTypeSupport().GetValue(password.ParameterXml, password.TaskParameter.DataTypeID));
+            }
 
             schedule.Get("/Pages/New/Schedule.aspx");
             schedule.PostBack(schedule.Row("Nightly", "lbSubmit"));
@@ -142,6 +173,15 @@ namespace Automation.Tests
                 Assert.False(db.ScheduleTasks.Single(m => m.ScheduleTaskID == scheduleTaskID).Enabled);
                 Assert.False(db.TaskSchedules.Any(m => m.ScheduleTaskID == scheduleTaskID));
             }
+
+            alice = Open("/pages/New/SubmitTask.aspx", "WebScheduled");
+            alice.PostBack(alice.Row("Nightly", "lbDelete"));
+            using (var db = new AutomationDataContext()) Assert.False(db.ScheduleTasks.Any(m => m.ScheduleTaskID == scheduleTaskID));
+
+            var bob = new Browser("bob");
+            bob.Get("/pages/new/ScheduleDetails.aspx?task_id=" + taskID);
+            Assert.Contains(">Normal</option>", bob.Html);
+            Assert.DoesNotContain(">Admin</option>", bob.Html);
         }
 
         [Fact]
@@ -185,9 +225,13 @@ namespace Automation.Tests
         [Fact]
         public void TriggersRefuseTimesInThePastAndEndsBeforeStartsAndNameTheMonthlyDay()
         {
-            int scheduleTaskID = RunnerTests.ScheduleTask(FormTask("WebTriggers"), "triggers");
+            int taskID = FormTask("WebTriggers"), scheduleTaskID = RunnerTests.ScheduleTask(taskID, "triggers"), gone = RunnerTests.ScheduleTask(taskID, "gone");
             string page = "/pages/new/TriggerDetails.aspx?ScheduleTaskID=" + scheduleTaskID + "&ScheduleID=-1";
             var alice = new Browser("alice");
+            alice.Get("/pages/new/TriggerDetails.aspx?ScheduleTaskID=" + gone + "&ScheduleID=999999");
+            alice.Click("btnSchedule", "rdpOneTimeDate", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd"), "rdpOneTimeTime", "10:00");
+            Assert.Contains("CloseOnSubmit()", alice.Html);
+            using (var db = new AutomationDataContext()) Assert.True(db.TaskSchedules.Any(m => m.ScheduleTaskID == gone));
             alice.Get(page);
             alice.Click("btnSchedule", "rdpOneTimeDate", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), "rdpOneTimeTime", "10:00");
             Assert.Contains("DateTime must be greater than the current DateTime", alice.Html);

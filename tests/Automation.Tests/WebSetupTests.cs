@@ -124,6 +124,13 @@ namespace Automation.Tests
             bob.Get("/pages/Setup/AddDbConnection.aspx");
             Assert.Contains("/Pages/Setup/AccessDenied.aspx", bob.Url);
             Assert.Contains("Access is denied for the current user role.", bob.Html);
+            var page = new Browser("alice");
+            page.Get("/pages/Setup/AddDbConnection.aspx");
+            string before = new SettingsService().Load<ConnectionData>().Database;
+            bob = new Browser("bob", page);
+            bob.Click("btnSubmit", "tbxDatabaseName", NewDatabase("WebBob"), "tbxPassword", "Secret1");
+            Assert.Contains("/Pages/Setup/AccessDenied.aspx", bob.Url);
+            Assert.Equal(before, new SettingsService().Load<ConnectionData>().Database);
             var alice = new Browser("alice");
             alice.Get("/Pages/Setup/AddAdmin.aspx");
             Assert.Contains(alice.Trail, m => m.EndsWith("/pages/Running/Tasks.aspx"));

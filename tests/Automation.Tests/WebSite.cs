@@ -59,6 +59,15 @@ namespace Automation.Tests
             cookies = opener.cookies;
         }
 
+        /// <summary>
+        /// Another user posting back the page that the given browser holds.
+        /// </summary>
+        public Browser(string user, Browser page) : this(user)
+        {
+            Url = page.Url;
+            Html = page.Html;
+        }
+
         public string Get(string path)
         {
             return Send("GET", "http://127.0.0.1:" + WebSite.Port + path, null, null);

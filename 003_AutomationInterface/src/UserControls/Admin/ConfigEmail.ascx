@@ -23,8 +23,7 @@
         <tr>
             <td>Password</td>
             <td>
-                <asp:TextBox ID="rtbPassword" runat="server" TextMode="Password" Width="300px" OnPreRender="rtbPassword_PreRender" />
-                <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="rtbPassword" ErrorMessage="Please enter the password" CssClass="error" Display="Dynamic" />
+                <asp:TextBox ID="rtbPassword" runat="server" TextMode="Password" Width="300px" />
             </td>
         </tr>
         <tr>

@@ -36,6 +36,12 @@ namespace Automation.Interface.UserControls.Admin
                     lblMessage.Text = HttpUtility.HtmlEncode(Request.QueryString["errorMessage"].ToString());
                 }
             }
+            else if (rtbPassword.Text.Length == 0)
+            {
+                // The saved password is never written into the page, so a box left empty keeps it.
+                EmailSetting email = settings.GetSetting<EmailSetting>(SettingStructure.Application.Column.EmailSettings);
+                rtbPassword.Text = email.Password == null ? string.Empty : Foundation.Common.Encryption.Decrypt(email.Password);
+            }
         }
 
         /// <summary>
@@ -179,15 +185,6 @@ namespace Automation.Interface.UserControls.Admin
 
             lblMessage.Text = "Email configuration info has been updated";
             lblMessage.ForeColor = System.Drawing.Color.Green;
-        }
-
-        /// <summary>
-        /// A password TextBox does not render its value, so it is written into the value attribute
-        /// to keep the box filled across postbacks.
-        /// </summary>
-        protected void rtbPassword_PreRender(object sender, EventArgs e)
-        {
-            rtbPassword.Attributes["value"] = rtbPassword.Text;
         }
 
         /// <summary>

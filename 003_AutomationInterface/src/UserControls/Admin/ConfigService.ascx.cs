@@ -32,7 +32,7 @@ namespace Automation.Interface.UserControls.Admin
             string properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
             rntbMaxProcesses.Value = settings.GetOptionJson<int>(SettingStructure.Application.Column.MaxProcesses, properties, SettingsService.MaxProcesses);
             // Stored in milliseconds, shown in seconds; for example, 5000 ms displays as 5.
-            rntbPollingF.Value = settings.GetOptionJson<int>(SettingStructure.Application.Column.PollingFrequencyMS, properties, SettingsService.PollingFrequencyMS) / 1000;
+            rntbPollingF.Value = settings.GetOptionJson<int>(SettingStructure.Application.Column.PollingFrequencyMS, properties, SettingsService.PollingFrequencyMS) / 1000.0;
             rtbMachineToRun.Text = settings.GetOptionJson<string>(SettingStructure.Application.Column.MachineToRun, properties);
         }
 
@@ -46,9 +46,9 @@ namespace Automation.Interface.UserControls.Admin
             string properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
 
             properties = settings.SetOptionJson(SettingStructure.Application.Column.MaxProcesses, Convert.ToInt32(rntbMaxProcesses.Value), properties);
-            // Seconds are turned back into milliseconds; for example, 2.5 gives 2500. A cast of an
-            // empty value throws.
-            properties = settings.SetOptionJson(SettingStructure.Application.Column.PollingFrequencyMS, (int)(rntbPollingF.Value * 1000), properties);
+            // Seconds are turned back into milliseconds; for example, 2.5 gives 2500. An empty
+            // value saves the default.
+            properties = settings.SetOptionJson(SettingStructure.Application.Column.PollingFrequencyMS, (int)((rntbPollingF.Value ?? SettingsService.PollingFrequencyMS / 1000.0) * 1000), properties);
             properties = settings.SetOptionJson(SettingStructure.Application.Column.MachineToRun, rtbMachineToRun.Text, properties);
 
             settings.SetSetting(SettingStructure.Application.Column.AutomationServiceProperties, properties);

@@ -235,8 +235,8 @@ namespace Automation.Interface.UserControls.Common
             var categoryID = Convert.ToInt32(rcbCategory.SelectedValue);
 
             // The first task by TaskID, filtered by the same access rules as FillTasks, is what
-            // gets remembered for the new category; First throws if the category has no visible
-            // task.
+            // gets remembered for the new category; a category with no visible task remembers 0,
+            // nothing.
             int taskID = 
                 (!userInfo.IsInRole(RoleID.Developer) && !userInfo.IsInRole(RoleID.Admin))
                 ? 
@@ -247,19 +247,19 @@ namespace Automation.Interface.UserControls.Common
                              where m.CategoryID == categoryID
                              && m.TaskUsers.Any(a => a.TaskID == m.TaskID && a.UserID == userInfo.UserID)
                              orderby m.TaskID
-                             select m).First().TaskID
+                             select m.TaskID).FirstOrDefault()
             
                              :
                             (from m in dataContext.Tasks
                                 where m.CategoryID == categoryID
                                 && m.TaskUsers.Any(a => a.TaskID == m.TaskID && a.UserID == userInfo.UserID && a.CanRun)
                                 orderby m.TaskID
-                                select m).First().TaskID
+                                select m.TaskID).FirstOrDefault()
                         )                  
                 : (from m in dataContext.Tasks
                     where m.CategoryID == categoryID
                     orderby m.TaskID
-                    select m).First().TaskID;
+                    select m.TaskID).FirstOrDefault();
             
 
             settingsService.SetSetting(

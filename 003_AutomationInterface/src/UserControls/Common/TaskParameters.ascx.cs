@@ -116,8 +116,9 @@ namespace Automation.Interface.UserControls.Common
                              ((CheckBox)ctrl).Checked = (bool)dataTypeSupport.GetValue(value.Single().Value, DataTypeID); break;
                         case 4 : // DateTime
                              ((RadDateTimePicker)ctrl).SelectedDate = (DateTime) dataTypeSupport.GetValue(value.Single().Value, DataTypeID); break;
-                        case 7 : // Password
-                             ((TextBox)ctrl).Attributes["value"] = dataTypeSupport.GetValue(value.Single().Value, DataTypeID).ToString(); break;
+                        // A saved password is not written into the page either; a box left empty
+                        // keeps it in CanAdd.
+                        case 7 : break;         // Password
                         case 5 : // TextBox MultiLine
                              ((TextBox) ctrl).Text = dataTypeSupport.GetValue(value.Single().Value, DataTypeID).ToString(); break;
                         default : // TextBox
@@ -157,15 +158,15 @@ namespace Automation.Interface.UserControls.Common
                 bool isEmptyValue = true;
                 switch (InterfaceTypeID)
                 {
-                    // The default type has no input, so it never counts as empty.
+                    // The default type has no input, so its row gives no value.
                     case -1: // Default RadTextBox
                       isEmptyValue = false; 
-                      break;
+                      continue;
                     case 3 : // List
                       dataValue = ((RadComboBox)ctrl).SelectedValue;
                       // An empty selection is the blank item that ItemCreated inserts for optional
                       // lists.
-                      isEmptyValue = dataValue == string.Empty; 
+                      isEmptyValue = (string)dataValue == string.Empty; 
                       break;
                     case 2 : // CheckBox
                       dataValue = ((CheckBox)ctrl).Checked;
@@ -204,6 +205,13 @@ namespace Automation.Interface.UserControls.Common
                     case 7 :  // Password
                       dataValue = ((TextBox)ctrl).Text.Trim();
                       isEmptyValue = dataValue.ToString().Length == 0;
+                      var savedPassword = InterfaceTypeID == 7 && isEmptyValue && this.Schedule && this.ScheduleTaskID != -1 ?
+                          dataContext.ScheduleTaskParameters.SingleOrDefault(m => m.ScheduleTaskID == ScheduleTaskID && m.ParameterID == ParameterID) : null;
+                      if (savedPassword != null)
+                      {
+                          dataValue = dataTypeSupport.GetValue(savedPassword.ParameterXml, intVal).ToString();
+                          isEmptyValue = false;
+                      }
                       break;
                     default : // TextBox
                       dataValue = ((RadTextBox)ctrl).Text.Trim();

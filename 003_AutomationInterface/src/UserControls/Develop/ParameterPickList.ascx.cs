@@ -289,9 +289,14 @@ namespace Automation.Interface.UserControls.Develop
                 if (itemEdit != null)
                 {
                     itemEdit.Name = newValues["Value"].ToString().Trim();
-                    // The edited value is stored as a string whatever the parameter's data type,
-                    // and no type check is applied here.
-                    itemEdit.Value = newValues["Value"].ToString().Trim();
+                    // The edited value is parsed to the type the item is stored with, as an added
+                    // item is parsed to the parameter's data type.
+                    try { itemEdit.Value = Convert.ChangeType(newValues["Value"].ToString().Trim(), itemEdit.Value.GetType()); }
+                    catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+                    {
+                        this.lblError.Text = "Value must be a " + Automation.Foundation.Data.Lookups.ParameterDataTypes.Single(m => m.DataTypeID == dataContext.TaskParameters.Single(n => n.ParameterID == ParameterID).DataTypeID).DataTypeName + " data type";
+                        return;
+                    }
                     SetParameters(items);
                     rgPickListItems.Rebind();
                 }

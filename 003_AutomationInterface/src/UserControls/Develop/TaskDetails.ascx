@@ -81,7 +81,7 @@
             </tr>
             <tr>
                 <td><asp:Label ID="Label3" runat="server" Text="Password" /></td>
-                <td><asp:TextBox ID="rtbPassword" runat="server" TextMode="Password" Width="200px" Enabled="false" OnPreRender="rtbPassword_PreRender" /></td>
+                <td><asp:TextBox ID="rtbPassword" runat="server" TextMode="Password" Width="200px" Enabled="false" /></td>
             </tr>
             <tr>
                 <td><asp:Label ID="Label4" runat="server" Text="Domain" /></td>

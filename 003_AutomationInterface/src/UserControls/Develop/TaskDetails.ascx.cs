@@ -60,6 +60,13 @@ namespace Automation.Interface.UserControls.Develop
             {
                 Init();
             }
+            else if (rtbPassword.Text.Length == 0)
+            {
+                // The saved password is never written into the page, so a box left empty keeps it.
+                var runAccount = settingsService.GetSetting<RunAccountSetting>(SettingStructure.Application.Column.AccountSettings);
+                if (cbCustomAccount.Checked && !NewTask) runAccount = settingsService.GetSetting<RunAccountSetting>(SettingSet.Task, TaskID, SettingStructure.Task.Column.AccountSettings, runAccount);
+                rtbPassword.Text = runAccount.Password == null ? string.Empty : Encryption.Decrypt(runAccount.Password, true);
+            }
         }
 
         void Init()
@@ -286,7 +293,7 @@ namespace Automation.Interface.UserControls.Develop
 
                     dataContext.Tasks.InsertOnSubmit(newTask);
                     dataContext.SubmitChanges();
-                    int newTaskID = dataContext.Tasks.Max(m => m.TaskID);
+                    int newTaskID = newTask.TaskID;
 
                     if (cbCustomSubjects.Checked)
                     {
@@ -386,7 +393,7 @@ namespace Automation.Interface.UserControls.Develop
                 else
                 {
                     if (
-                        dataContext.Tasks.Where(m => m.CategoryID == dataContext.Tasks.Single(a => a.TaskID == TaskID).CategoryID &&
+                        dataContext.Tasks.Where(m => m.CategoryID == Convert.ToInt32(rcbCategory.SelectedValue) &&
                                                      m.TaskID != TaskID).Any(m => m.TaskName.Trim() == rtbTaskName.Text.Trim()))
                     {
                         lblError.Text = "Please input unique task name for the project";
@@ -494,11 +501,6 @@ namespace Automation.Interface.UserControls.Develop
         protected void cbCustomAccount_CheckedChanged(object sender, EventArgs e)
         {
             SetCustomAccount(cbCustomAccount.Checked);
-        }
-
-        protected void rtbPassword_PreRender(object sender, EventArgs e)
-        {
-            rtbPassword.Attributes["value"] = rtbPassword.Text;
         }
 
         void TypeOfDbServerControlsEnabled()

@@ -6,6 +6,8 @@ using System;
 using System.Data.Linq;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -37,13 +39,14 @@ namespace Automation.Interface.UserControls.History
       String runComment = String.Empty;
       RunLog runLog = dataContext.RunLogs.Single(m => m.RunID == RunID);
       if (runLog.Comment != null && runLog.Comment.Trim().Length > 0)
-        runComment = "<BR/>" + runLog.Comment.Replace("\n", "<BR/>") + "<BR/>";
+        runComment = "<BR/>" + HttpUtility.HtmlEncode(runLog.Comment).Replace("\n", "<BR/>") + "<BR/>";
 
       String waitingMachineMessage = settingsService.GetOptionXML<String>(SettingStructure.Run.Column.WaitingMachineMessage, runLog.RunOptionsXml);
       if (waitingMachineMessage != null && waitingMachineMessage.Trim().Length > 0)
-        runComment += "<BR/>" + waitingMachineMessage + "<BR/>";
+        runComment += "<BR/>" + HttpUtility.HtmlEncode(waitingMachineMessage) + "<BR/>";
 
-      lblOutput.Text = runComment + dataContext.RunLogs.SingleOrDefault(m => m.RunID == RunID).Output;
+      // The output is shown as text; only the line breaks the runner joins its messages with stay.
+      lblOutput.Text = runComment + Regex.Replace(HttpUtility.HtmlEncode(dataContext.RunLogs.SingleOrDefault(m => m.RunID == RunID).Output ?? string.Empty), "&lt;br/&gt;", "<BR/>", RegexOptions.IgnoreCase);
     }
 
     protected void lbRestart_Click(object sender, EventArgs e)

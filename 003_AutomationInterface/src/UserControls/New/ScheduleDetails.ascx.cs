@@ -90,6 +90,8 @@ namespace Automation.Interface.UserControls.New
 
             if (ScheduleTaskID == -1 || !scheduledPages.Any())
             {
+                // A new schedule offers a non-admin no admin priority either.
+                if (!userInfo.IsInRole(RoleID.Admin)) rcbPriority.Items.Remove(rcbPriority.Items.FindItemByValue("1"));
                 return;
             }
             var scheduledPage = scheduledPages.Single();
@@ -149,9 +151,9 @@ namespace Automation.Interface.UserControls.New
                     }
                 }
                 UserInfo ui = new UserInfo();
+                ScheduleTask scheduleTask = new ScheduleTask();
                 if (ScheduleTaskID == -1)
                 {
-                    ScheduleTask scheduleTask = new ScheduleTask();
                     foreach (DataParameter item in parameterList)
                     {
                         scheduleTask.ScheduleTaskParameters.Add(CreateScheduleParameter(item));
@@ -192,7 +194,7 @@ namespace Automation.Interface.UserControls.New
 
                 if (ScheduleTaskID == -1)
                 {
-                    ScheduleTaskID = dataContext.ScheduleTasks.Max(m => m.ScheduleTaskID);
+                    ScheduleTaskID = scheduleTask.ScheduleTaskID;
                     var users = dataContext.TaskUsers
                         .Where(m => m.TaskID == TaskID)
                         .Select(m => new { m.UserID, m.CanRun, m.NotifyOnStart, m.NotifyOnSuccess, m.NotifyOnFailure });

@@ -205,7 +205,7 @@ namespace Automation.Interface.UserControls.New
                 int ScheduleTaskID = Convert.ToInt32(e.CommandArgument);
 
                 dataContext.TaskSchedules.DeleteAllOnSubmit(dataContext.TaskSchedules.Where(m => m.ScheduleTaskID == ScheduleTaskID));
-                dataContext.Schedules.DeleteAllOnSubmit(dataContext.Schedules.Where(m => m.ScheduleID == m.TaskSchedules.Single(n => n.ScheduleTaskID == ScheduleTaskID).ScheduleID));
+                dataContext.Schedules.DeleteAllOnSubmit(dataContext.Schedules.Where(m => m.TaskSchedules.Any(n => n.ScheduleTaskID == ScheduleTaskID)));
             
                 dataContext.ScheduleTasks.DeleteOnSubmit(dataContext.ScheduleTasks.Single(m => m.ScheduleTaskID == ScheduleTaskID));
                 dataContext.SubmitChanges();

@@ -297,7 +297,8 @@ namespace Automation.Interface.UserControls.New
 
             /// Determine if the schedule being saved must be a new one, or of an existing one
             Foundation.Data.Schedule resultSchedule;
-            if (ScheduleID == -1)
+            // A schedule that no longer exists is saved as a new one, as the form shows it.
+            if (ScheduleID == -1 || !dataContext.Schedules.Any(m => m.ScheduleID == ScheduleID))
             {
 
                 /// Create the new schedule and save it

@@ -32,7 +32,7 @@
             <tr>
                 <td>Password</td>
                 <td>
-                    <asp:TextBox ID="tbxPassword" runat="server" TextMode="Password" Width="300px" OnPreRender="rtbPassword_PreRender" />
+                    <asp:TextBox ID="tbxPassword" runat="server" TextMode="Password" Width="300px" />
                     <asp:RequiredFieldValidator ID="RequiredFieldValidator4" runat="server" ControlToValidate="tbxPassword" ErrorMessage="Please enter the password" CssClass="error" Display="Dynamic" />
                 </td>
             </tr>

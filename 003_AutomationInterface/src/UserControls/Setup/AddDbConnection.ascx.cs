@@ -40,17 +40,17 @@ namespace Automation.Interface.UserControls.Setup
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            UserInfo userInfo = new UserInfo();
+
+            // If the connection to the database succeeded and the user don't have permission to visit the page for changing
+            // the database connection (Admin only), on every request, a postback too.
+            if (userInfo.DatabaseExists && !userInfo.IsInRole(RoleID.Admin))
+            {
+                AccessException.AccessDeniedRedirect("Access is denied for the current user role.");
+            }
+
             if (!Page.IsPostBack)
             {
-                UserInfo userInfo = new UserInfo();
-
-                // If the connection to the database succeeded and the user don't have permission to visit the page for changing
-                // the database connection (Admin only).
-                if (userInfo.DatabaseExists && !userInfo.IsInRole(RoleID.Admin))
-                {
-                    AccessException.AccessDeniedRedirect("Access is denied for the current user role.");
-                }
-
                 ConnectionData connectionData = settingsService.Load<ConnectionData>();
 
                 tbxServerName.Text = connectionData.Server;
@@ -152,12 +152,6 @@ namespace Automation.Interface.UserControls.Setup
             }
 
             Response.Redirect(RedirectPage);
-        }
-
-        protected void rtbPassword_PreRender(object sender, EventArgs e)
-        {
-            // Re-populate the password textbox to obscure it with password characters.
-            tbxPassword.Attributes["value"] = tbxPassword.Text;
         }
 
         protected void cbUseLocalDB_CheckedChanged(object sender, EventArgs e)
