@@ -82,6 +82,7 @@ namespace Automation.Service
         protected override void OnStop()
         {
             this.timer.Enabled = false;
+            this.timerSlow.Enabled = false;
 
             if (serviceHost != null)
             {

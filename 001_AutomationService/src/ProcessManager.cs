@@ -171,8 +171,6 @@ namespace Automation.Service
                                 submittedTask.PriorityID = task.PriorityID;
                                 submittedTask.QueueTime = task.QueueTime;
 
-                                submittedTasks.Add(submittedTask);
-
                                 // A separate context writes the status change while the outer
                                 // query is still being enumerated on modelContext.
                                 using (AutomationDataContext modelSubmitContext = new AutomationDataContext(ConnString.Automation))
@@ -182,6 +180,9 @@ namespace Automation.Service
 
                                     modelSubmitContext.SubmitChanges();
                                 }
+
+                                // Only a run whose new status is saved is launched.
+                                submittedTasks.Add(submittedTask);
                             }
                         }
                     }

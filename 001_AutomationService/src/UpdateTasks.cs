@@ -37,9 +37,10 @@ namespace Automation.Service
             // caller.
             List<Automation.Foundation.Running> runningList = service.GetRunningTasks();
 
-            try
+            foreach (Automation.Foundation.Running running in runningList)
             {
-                foreach (Automation.Foundation.Running running in runningList)
+                // A failure is traced and the next run is still checked.
+                try
                 {
                     // The process list is re-read for every run, so each check sees the current
                     // set of processes.
@@ -49,9 +50,12 @@ namespace Automation.Service
                         service.UpdateTaskStatus(running.runID, Foundation.Data.StatusID.Failed, "Task was canceled. Cannot find process for the task.");
                     }
                 }
+                catch (Exception exTask)
+                {
+                    try { Foundation.Support.TraceApp.Write(Service.Properties.Settings.Default.TraceEnabled, "Cancel Orphan Tasks Error : " + exTask.Message); }
+                    catch { }
+                }
             }
-            catch (Exception)
-            { }
         }
     }
 }

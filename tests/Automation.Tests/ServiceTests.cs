@@ -234,6 +234,7 @@ namespace Automation.Tests
             {
                 AddSchedule(taskID, s => { s.Recurring = false; s.OnetimeAccuranceDatetime = DateTime.Now.AddMinutes(-1); }),
                 AddSchedule(taskID, OnceADay(s => { })),
+                AddSchedule(taskID, OnceADay(s => s.StartDate = null)),
                 AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Weekly; typeof(Schedule).GetProperty(today.DayOfWeek.ToString()).SetValue(s, true); })),
                 AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Monthly; s.DayOfMonth = (byte)today.Day; })),
                 AddSchedule(taskID, OnceADay(s => { s.ScheduleTypeID = (byte)ScheduleTypeID.Monthly; s.TheDay = true; s.DayTypeID = (byte)weekday; s.DayOrderID = (byte)((today.Day - 1) / 7 + 1); })),

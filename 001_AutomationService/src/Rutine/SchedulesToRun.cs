@@ -51,7 +51,8 @@ namespace Automation.Service.Rutine {
                                     // Daily is the default when ScheduleTypeID is not 1, 2 or 3.
                                     DateInterval dateInterval = DateInterval.Day;
                                     //get the number of intervals (day) to next scheduled time compare to RecursEvery periodwise 
-                                    DateTime lastScheduleRun = (s.LastScheduleRun == null ? s.StartDate.Value : s.LastScheduleRun.Value);
+                                    // A schedule with no start date counts from its creation.
+                                    DateTime lastScheduleRun = s.LastScheduleRun ?? s.StartDate ?? s.Created;
                                     switch (s.ScheduleTypeID) {
                                         //Daily
                                         case 1:
@@ -257,7 +258,7 @@ namespace Automation.Service.Rutine {
 
             for (int i = 1; i <= daysInMonth; i++) {
                 DateTime date = new DateTime(year, month, i);
-                if (date.DayOfWeek == DayOfWeek.Saturday) {
+                if (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday) {
                     weekendDays.Add(date);
                 }
             }
