@@ -141,7 +141,7 @@ namespace Automation.Foundation
       {
          // An explicit NotifyOnlyPerson still gets mail even when notifications are turned off.
          if (EmailNoNotifications &&
-             NotifyOnlyPerson == string.Empty)
+             string.IsNullOrEmpty(NotifyOnlyPerson))
          {
             return;
          }
@@ -152,7 +152,7 @@ namespace Automation.Foundation
          }
 
          // A non-blank NotifyOnlyPerson replaces the configured recipient list completely.
-         string[] notifiedList = (NotifyOnlyPerson.Trim().Length == 0 ? GetStartEmailList(RunID) : new string[] { NotifyOnlyPerson });
+         string[] notifiedList = (string.IsNullOrWhiteSpace(NotifyOnlyPerson) ? GetStartEmailList(RunID) : new string[] { NotifyOnlyPerson });
 
          if (EmailFrom == string.Empty)
          {
@@ -179,7 +179,7 @@ namespace Automation.Foundation
          // email.
          bool result = !Failure;
          if (EmailNoNotifications &&
-             NotifyOnlyPerson == string.Empty)
+             string.IsNullOrEmpty(NotifyOnlyPerson))
          {
             return;
          }
@@ -189,7 +189,7 @@ namespace Automation.Foundation
             ChangeNotifyOnlySubmitter(RunID, NotifyOnlySubscriber);
          }
 
-         string[] notifiedList = (NotifyOnlyPerson.Trim().Length == 0 ? GetEmailList(result, RunID) : new string[] { NotifyOnlyPerson });
+         string[] notifiedList = (string.IsNullOrWhiteSpace(NotifyOnlyPerson) ? GetEmailList(result, RunID) : new string[] { NotifyOnlyPerson });
 
 
          if (notifiedList.Length == 0)
@@ -363,9 +363,8 @@ namespace Automation.Foundation
       public void HandleException(Exception exceptionMsg)
       {
          Failure = true;
-         // Only the inner exception's own inner exception is appended. For a single level of
-         // nesting, that adds nothing after the label.
-         AddMessage(exceptionMsg.Message + (exceptionMsg.InnerException == null ? string.Empty : " Inner Exception: " + exceptionMsg.InnerException.InnerException?.ToString()));
+         // The inner exception is appended after the label.
+         AddMessage(exceptionMsg.Message + (exceptionMsg.InnerException == null ? string.Empty : " Inner Exception: " + exceptionMsg.InnerException.ToString()));
 
          UpdateStatus(StatusID.Failed);
 

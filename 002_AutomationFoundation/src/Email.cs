@@ -24,8 +24,8 @@ namespace Automation.Foundation {
 			if (to.Length == 0) {
 				return;
 			}
+			MailMessage email = new MailMessage();
 			try {
-				MailMessage email = new MailMessage();
 
 				email.From = new MailAddress(from);
 				if (to.Count() > 0) {
@@ -82,13 +82,16 @@ namespace Automation.Foundation {
 				System.Console.Write(e);
 			}
 			finally {
+				// The message and its attachments are released first, so their files can be deleted.
+				email.Dispose();
 				try {
 					if (attachments != null) {
 						foreach (EmailAttachment item in attachments) {
 							if (item.deleteFile) {
-								// Delete errors are swallowed so that one failure does not stop
-								// the mail result from being returned.
-								System.IO.File.Delete(item.filePath);
+								// Delete errors are swallowed file by file, so one failure neither stops
+								// the others nor the mail result from being returned.
+								try { System.IO.File.Delete(item.filePath); }
+								catch { }
 							}
 						}
 					}

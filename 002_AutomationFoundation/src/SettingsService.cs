@@ -398,6 +398,7 @@ namespace Automation.Foundation {
 				success = true;
 			}
 			catch (Exception ex) {
+				if (writer != null) writer.Close();
 				throw (new Exception(ex.Message));
 			}
 
@@ -427,6 +428,7 @@ namespace Automation.Foundation {
 				}
 			}
 			catch (Exception) {
+				if (readStream != null) readStream.Close();
 				return (default(T));
 			}
 		}

@@ -36,7 +36,7 @@ namespace Automation.Tests
             var task = tasks.Single(m => m.ContractName == "Tests.Ordered");
             Assert.Equal("Ordered", task.TaskName);
             Assert.Equal(new[] { "Second", "First" }, task.ParameterInfos.OrderBy(m => m.ListOrder).Select(m => m.ObjectName));
-            Assert.Equal(0, task.ParameterInfos.Single(m => m.ObjectName == "Second").InterfaceTypeID);
+            Assert.Equal((short)InterfaceType.DateTime, task.ParameterInfos.Single(m => m.ObjectName == "Second").InterfaceTypeID);
             Assert.Equal((short)InterfaceType.Checkbox, task.ParameterInfos.Single(m => m.ObjectName == "First").InterfaceTypeID);
         }
 
@@ -47,6 +47,10 @@ namespace Automation.Tests
             [Parameter] public DateTime Second { get; set; }
             public override void Run() { }
         }
+
+        /// <summary>An export by contract name alone, which Parse passes over.</summary>
+        [System.ComponentModel.Composition.Export("Tests.NamedOnly")]
+        public class NamedOnly { }
 
         [Fact]
         public void OptionXmlRecordKeepsTypedValues()

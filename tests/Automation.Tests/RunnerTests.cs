@@ -155,13 +155,13 @@ namespace Automation.Tests
         }
    
         /// <summary>
-        /// The test's own HTTP server on this machine's port 80, which CallApiUrl checks first:
-        /// it answers the given number of requests and records them.
+        /// The test's own HTTP server on a port of this machine, which CallApiUrl checks first: it
+        /// answers the given number of requests and records them.
         /// </summary>
         static System.Threading.Tasks.Task<List<string>> Serve(int requests)
         {
             var listener = new System.Net.HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:80/api/");
+            listener.Prefixes.Add("http://127.0.0.1:18081/api/");
             listener.Start();
             return System.Threading.Tasks.Task.Run(() =>
             {
@@ -203,18 +203,18 @@ namespace Automation.Tests
         public void CallApiUrlSendsQueryHeadersMethodAndInput()
         {
             var server = Serve(2);
-            var log = RunTask(Queue(ApiTask("ApiPost", "http://127.0.0.1/api/items?x=1"), "big widget", "abc", "POST", 30, "hidden"));
+            var log = RunTask(Queue(ApiTask("ApiPost", "http://127.0.0.1:18081/api/items?x=1"), "big widget", "abc", "POST", 30, "hidden"));
 
             Assert.Equal((byte)StatusID.Completed, log.StatusID);
-            Assert.Contains("Call to http://127.0.0.1/api/items?x=1&name=big+widget", log.Output);
+            Assert.Contains("Call to http://127.0.0.1:18081/api/items?x=1&name=big+widget", log.Output);
             Assert.Contains("StatusCode: OK", log.Output);
             Assert.Equal("{\"id\":7}", RunOption(log, SettingStructure.Run.Column.Output));
 
-            log = RunTask(Queue(ApiTask("ApiMissing", "http://127.0.0.1/api/missing"), "w", "abc", "GET", 30, "hidden"));
+            log = RunTask(Queue(ApiTask("ApiMissing", "http://127.0.0.1:18081/api/missing"), "w", "abc", "GET", 30, "hidden"));
 
             Assert.Equal((byte)StatusID.Failed, log.StatusID);
             Assert.Contains("StatusCode: NotFound<BR/>Response: no such item", log.Output);
-            Assert.Contains("Call to http://127.0.0.1/api/missing?name=w failed.", log.Output);
+            Assert.Contains("Inner Exception: System.Exception: Call to http://127.0.0.1:18081/api/missing?name=w failed.", log.Output);
             Assert.True(server.Wait(10000));
             Assert.Equal(new[] { "POST /api/items?x=1&name=big+widget token=abc body={\"a\":1}", "GET /api/missing?name=w token=abc body=" }, server.Result);
         }
@@ -280,6 +280,30 @@ namespace Automation.Tests
                 Assert.Contains("child sees linked-hello<BR/>parent-output", childLog.Output);
                 Assert.Equal("parent-output\n", RunOption(childLog, SettingStructure.Run.Column.Input));
             }
+        }
+
+        [Fact]
+        public void ALinkedRunWithoutInputIsNotGivenTheParentsInputFile()
+        {
+            string parentScript = Script("quiet-parent.sh", "true\n"), childScript = Script("bare-child.sh", "echo \"input=[$INPUT_FILE_PATH]\"\n");
+            int parentTask = ExecTask("QuietParent", parentScript), childTask = ExecTask("BareChild", childScript);
+            using (var db = new AutomationDataContext())
+            {
+                db.Tasks.Single(m => m.TaskID == childTask).OptionsJson = null;
+                db.SubmitChanges();
+            }
+            int parent = ScheduleTask(parentTask, "quiet parent", parentScript), child = ScheduleTask(childTask, "bare child", childScript);
+            new SettingsService().SetSetting(SettingSet.ScheduleTask, parent, SettingStructure.ScheduleTask.Column.LinkedSchedules, new List<ScheduleTaskLinkedSchedule>
+            {
+                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = child, EventID = (int)LincedScheduleEventID.OnSuccess }
+            });
+            Assert.True(new ServiceMethods().RunSchedule(parent));
+            Assert.Equal((byte)StatusID.Completed, RunTask(LastRun(parentTask)).StatusID);
+
+            var childLog = RunTask(LastRun(childTask));
+
+            Assert.Equal((byte)StatusID.Completed, childLog.StatusID);
+            Assert.Contains("input=[]", childLog.Output);
         }
 
         [Fact]

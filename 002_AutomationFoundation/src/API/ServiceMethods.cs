@@ -31,14 +31,14 @@ namespace Automation.Foundation.API
             return rlist;
         }
         /// <summary>
-        /// Get Task object
+        /// Get the task's newest run
         /// </summary>
         /// <param name="taskID">ID of the task</param>
-        /// <returns>Task object</returns>
+        /// <returns>Run log object</returns>
         public RunLog GetTask(int taskID)
         {
             using (var db = new AutomationDataContext(ConnString.Automation))
-                return db.RunLogs.SingleOrDefault(m => m.TaskID == taskID);
+                return db.RunLogs.Where(m => m.TaskID == taskID).OrderByDescending(m => m.RunID).FirstOrDefault();
         }
         /// <summary>
         /// Run task

@@ -36,9 +36,8 @@ namespace Automation.Foundation.AdminTasks
             {
                 string host = new Uri(Url).Host;
                 string query = new Uri(Url).Query;
-                // First checks that a TCP connection to port 80 opens within 60 seconds, even when
-                // the URL uses HTTPS or another port.
-                if (IsDomainAlive(host, 60))
+                // First checks that a TCP connection to the URL's port opens within 60 seconds.
+                if (IsDomainAlive(host, new Uri(Url).Port, 60))
                 {
                     if (QueryString != null && QueryString.Trim().Length > 0)
                     {
@@ -108,6 +107,8 @@ namespace Automation.Foundation.AdminTasks
                     {
                         Output = responseContent;
                     }
+                    response.Dispose();
+                    client.Dispose();
                 }
                 else
                 {
@@ -128,16 +129,16 @@ namespace Automation.Foundation.AdminTasks
             }
         }
         /// <summary>
-        /// Returns true only if the connection to port 80 completes within the timeout. A refused
+        /// Returns true only if the connection to the port completes within the timeout. A refused
         /// connection or a DNS failure returns false.
         /// </summary>
-        private bool IsDomainAlive(string aDomain, int aTimeoutSeconds)
+        private bool IsDomainAlive(string aDomain, int aPort, int aTimeoutSeconds)
         {
             try
             {
                 using (TcpClient tcpclient = new TcpClient())
                 {
-                    var result = tcpclient.BeginConnect(aDomain, 80, null, null);
+                    var result = tcpclient.BeginConnect(aDomain, aPort, null, null);
 
                     if (!result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(aTimeoutSeconds)))
                     {

@@ -28,6 +28,7 @@ namespace Automation.Foundation.AdminTasks
                 {
                     process.Add(o.Id);
                 }
+                o.Dispose();
             }
             foreach (var item in runningTasks)
             {

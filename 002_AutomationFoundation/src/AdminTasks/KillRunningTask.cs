@@ -9,7 +9,7 @@ using System;
 namespace Automation.Foundation.AdminTasks
 {
     /// <summary>
-    /// Exported as an admin ITask that ends the process tree of one run and marks the run Canceled.
+    /// Exported as an admin ITask that ends the process tree of one run and marks the run Failed.
     /// </summary>
     [Export("Automation.Foundation.AdminTasks.KillRunningTask", typeof(ITask))]
     [ExportMetadata("Admin", "True")]
@@ -17,7 +17,7 @@ namespace Automation.Foundation.AdminTasks
     public class KillRunningTask : AutomationFoundation
     {
         /// <summary>
-        /// This context is created with the instance and is never disposed here.
+        /// This context is created with the instance and disposed at the end of Run.
         /// </summary>
         private AutomationDataContext dataContext = new AutomationDataContext(ConnString.Automation);
         [Parameter("Run ID")]
@@ -92,8 +92,8 @@ namespace Automation.Foundation.AdminTasks
                         r = "Cannot find process with ID " + pid.ToString();
                     }
                 }
-                // The run is marked Canceled whatever happened: already finished, process ended,
-                // or process not found.
+                // The run is marked Failed whatever happened: already finished, process ended, or
+                // process not found.
                 tasks.StatusID = (int)StatusID.Failed;
                 tasks.EndTime = DateTime.Now;
                 tasks.Output = tasks.Output + "<br/>" + r;
@@ -106,6 +106,7 @@ namespace Automation.Foundation.AdminTasks
             AddMessage(r);
             AddMessage("");
             Report();
+            dataContext.Dispose();
         }
         void Report()
         {

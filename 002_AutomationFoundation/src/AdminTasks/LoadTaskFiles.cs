@@ -75,9 +75,9 @@ namespace Automation.Foundation.AdminTasks
                 }
                 if(ValidAssembly)
                 {
-                    // LoadFile loads from this exact path. The assembly stays loaded in the
-                    // AppDomain until the process exits.
-                    Assembly asm = Assembly.LoadFile(path);
+                    // Loaded from the file's bytes, so the file is not held open and a later
+                    // upload of the same file can replace it.
+                    Assembly asm = Assembly.Load(file.Content);
                     List<TaskInfo> newTasks = new TaskAssembly().Parse(asm);
                     if (newTasks.Count() > 0)
                     {
@@ -104,8 +104,8 @@ namespace Automation.Foundation.AdminTasks
             return full;
         }
         /// <summary>
-        /// Inserts or updates each task, keyed by its unique ContractName. Finally it stores the
-        /// whole file list as a setting on the last task handled.
+        /// Inserts or updates each task, keyed by its unique ContractName, and stores the whole file
+        /// list as a setting on each task.
         /// </summary>
         void WriteToDatabase(List<TaskInfo> tasks)
         {
@@ -170,9 +170,7 @@ namespace Automation.Foundation.AdminTasks
                             };
                             dataContext.TaskCategories.InsertOnSubmit(newCat);
                             dataContext.SubmitChanges();
-                            // The highest CategoryID is taken as the new row's key. This holds
-                            // only if no other insert happens in between.
-                            catId = dataContext.TaskCategories.Max(m => m.CategoryID);
+                            catId = newCat.CategoryID;
                         }
                         else
                         {
@@ -217,13 +215,13 @@ namespace Automation.Foundation.AdminTasks
 
                         dataContext.Tasks.InsertOnSubmit(newTask);
                         dataContext.SubmitChanges();
-                        // As with categories, the newest TaskID is taken as the highest key.
-                        id = dataContext.Tasks.Max(m => m.TaskID);
+                        id = newTask.TaskID;
 
                     }
+                    // Every task of the file keeps the file list, for a missing task to be
+                    // reinstalled from.
+                    settings.SetSetting(SettingSet.Task, id, SettingStructure.Task.Column.TaskFiles, fileStreams, SettingKeyType.TaskInfo, true);
                 }
-                // With an empty task list, id stays 0 and the setting is written against task 0.
-                settings.SetSetting(SettingSet.Task, id, SettingStructure.Task.Column.TaskFiles, fileStreams, SettingKeyType.TaskInfo, true);
             }
         }
 

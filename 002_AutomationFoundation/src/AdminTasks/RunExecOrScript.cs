@@ -58,10 +58,10 @@ namespace Automation.Foundation.AdminTasks
             if (!string.IsNullOrEmpty(Input))
             {
                 inputFilename = settings.WriteCache("Input_" + RunID.ToString(), Input);
-                // The child process finds its input file through this environment variable; it is
-                // set only when Input is not empty.
-                Environment.SetEnvironmentVariable(SettingsService.InputFilePathVariableName, inputFilename);
             }
+            // The child process finds its input file through this environment variable; with no
+            // Input it is cleared, so no earlier run's file is named.
+            Environment.SetEnvironmentVariable(SettingsService.InputFilePathVariableName, inputFilename);
 
             // Set environment output file
             string outputFilename = "Output_" + RunID.ToString() + ".txt";
@@ -92,6 +92,7 @@ namespace Automation.Foundation.AdminTasks
             // WaitForExit without a timeout also waits for the redirected streams to drain, so the
             // collected lines are complete when Report runs.
             process.WaitForExit();
+            process.Dispose();
 
             // Delete input file
             settings.DeleteCacheFile(inputFilename);

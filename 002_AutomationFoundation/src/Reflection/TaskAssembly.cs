@@ -22,7 +22,7 @@ namespace Automation.Foundation.Reflection
       {
         // Types are compared by name string, so an ITask loaded from another copy of the assembly
         // still matches.
-        foreach (object t in type.GetCustomAttributes(true).Where(m => m.GetType() == typeof(ExportAttribute) && ((ExportAttribute)m).ContractType.ToString() == typeof(ITask).ToString()))
+        foreach (object t in type.GetCustomAttributes(true).Where(m => m.GetType() == typeof(ExportAttribute) && ((ExportAttribute)m).ContractType?.ToString() == typeof(ITask).ToString()))
         {
           string contractName = ((ExportAttribute)t).ContractName;
           // Exports without a contract name are skipped since the runner resolves plug-ins by that
@@ -57,11 +57,13 @@ namespace Automation.Foundation.Reflection
           {
             Parameter parameter = (Parameter)attribute;
 
-            // Properties never receive an InterfaceTypeID, so they keep 0; only fields get one
-            // below.
             ParameterInfo parameterInfo = new ParameterInfo { ObjectName = property.Name, ParameterName = property.Name, DataTypeID = dataTypeSupport.GetDataTypeID(property.PropertyType) };
             if (parameter.ParameterName != null && parameter.ParameterName.Trim().Length > 0) parameterInfo.ParameterName = parameter.ParameterName;
             if (parameter.ParameterDescription != null && parameter.ParameterDescription.Trim().Length > 0) parameterInfo.ParameterDescription = parameter.ParameterDescription;
+
+            // An explicit interface type wins; otherwise it is derived from the data type, as for fields.
+            if(parameter.interfaceType != InterfaceType.NotSpecified) parameterInfo.InterfaceTypeID = (short)parameter.interfaceType;
+            else parameterInfo.InterfaceTypeID = dataTypeSupport.GetInterfaceType(parameterInfo.DataTypeID);
 
             parameterInfo.Required = parameter.required;
 
