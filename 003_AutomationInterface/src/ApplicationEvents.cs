@@ -33,12 +33,13 @@ namespace Automation.Interface
 				}
 
 				Email.Send(lTmpErrorEmail, ErrorMsgSubject, lTmpAppEvents.Error);
-				AccessException.ErrorRedirect("Automation Interface Error.");
 			}
 			catch(Exception lTmpE)
 			{
 				Console.Write(lTmpE);
 			}
+			// The error page is shown even when the error mail could not be made or sent.
+			AccessException.ErrorRedirect("Automation Interface Error.");
 		}
 
 		protected void Application_Start(object sender, EventArgs e)

@@ -112,6 +112,20 @@ namespace Automation.Tests
             Assert.Contains("/Pages/Error/Message.aspx?errorMessage=", alice.Url);
             Assert.Contains("Automation Interface Error.", alice.Html);
             Assert.Contains(Mails("Automation Web Interface Error"), m => m.Contains("NoSuchPage.aspx"));
+
+            // Without a saved connection no error mail can be made, and the page is still shown.
+            var settings = new SettingsService();
+            var saved = settings.Load<ConnectionData>();
+            File.Delete(Path.Combine(SettingsService.CommonDataForlder, "ConnectionData.xml"));
+            try
+            {
+                alice.Get("/Pages/NoSuchPage.aspx");
+                Assert.Contains(alice.Trail, m => m.Contains("/Pages/Error/Message.aspx?errorMessage="));
+            }
+            finally
+            {
+                settings.Save(saved);
+            }
         }
 
         [Fact]

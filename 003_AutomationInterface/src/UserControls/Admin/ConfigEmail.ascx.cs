@@ -117,6 +117,8 @@ namespace Automation.Interface.UserControls.Admin
                 lblMessage.Text = "Error: " + ex.Message;
                 lblMessage.ForeColor = System.Drawing.Color.Red;
             }         
+            message.Dispose();
+            smtp.Dispose();
         }
 
         /// <summary>

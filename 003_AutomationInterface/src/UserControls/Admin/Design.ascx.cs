@@ -93,9 +93,10 @@ namespace Automation.Interface.UserControls.Admin
 
             lblMessage.Text = String.Empty;
 
-            // Dispose is reached only if nothing above throws, so the source bitmap is released
-            // only on success.
+            // Dispose is reached only if nothing above throws, so the bitmaps are released only on
+            // success.
             image.Dispose();
+            newImage.Dispose();
         }
 
         protected void cbCustomTitleImage_CheckedChanged(object sender, EventArgs e)

@@ -132,7 +132,7 @@ namespace Automation.Interface.UserControls.Setup
                 if(!dataContext.Users.Any())
                 {
                     new SettingsService().SetSetting(SettingStructure.Application.Column.NoEmailNotifications, true);
-                    string userName = HttpContext.Current.User.Identity.Name.Split('\\')[1];
+                    string userName = HttpContext.Current.User.Identity.Name.Split('\\').Last();
                     var user = new User
                     {
                         UserName = userName,
