@@ -70,6 +70,7 @@ namespace StartInterface
                 {
                     response = null;
                 }
+                response?.Close();
 
                 // An HTTP error status also throws WebException, so a server that answers with an
                 // error still gets a new port.
@@ -92,11 +93,13 @@ namespace StartInterface
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.Start();
-                Process.Start(url);
+                process.Dispose();
+                Process.Start(url)?.Dispose();
             }
             catch(Exception ex)
             {
-                Console.Write(ex);
+                // The window has no console: the user is told before it closes.
+                MessageBox.Show("The web interface could not be started: " + ex.Message);
             }
             finally
             {
