@@ -96,14 +96,14 @@ namespace InstallSupport
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(s2 + id, true);
                 if (key != null)
                 {
-                    key.SetValue(SettingsService.InstallLocation, s3);
-                    key.Close();
+                    try { key.SetValue(SettingsService.InstallLocation, s3); }
+                    finally { key.Close(); }
                 }
                 key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(s1 + id, true);
                 if (key != null)
                 {
-                    key.SetValue(SettingsService.InstallLocation, s3);
-                    key.Close();
+                    try { key.SetValue(SettingsService.InstallLocation, s3); }
+                    finally { key.Close(); }
                 }
             }
             catch (Exception e)
