@@ -294,7 +294,8 @@ namespace Automation.Interface.UserControls.Develop
                     try { itemEdit.Value = Convert.ChangeType(newValues["Value"].ToString().Trim(), itemEdit.Value.GetType()); }
                     catch (Exception ex) when (ex is FormatException || ex is OverflowException)
                     {
-                        this.lblError.Text = "Value must be a " + Automation.Foundation.Data.Lookups.ParameterDataTypes.Single(m => m.DataTypeID == dataContext.TaskParameters.Single(n => n.ParameterID == ParameterID).DataTypeID).DataTypeName + " data type";
+                        int DataTypeID = dataContext.TaskParameters.Single(m => m.ParameterID == ParameterID).DataTypeID;
+                        this.lblError.Text = "Value must be a " + Automation.Foundation.Data.Lookups.ParameterDataTypes.Single(m => m.DataTypeID == DataTypeID).DataTypeName + " data type";
                         return;
                     }
                     SetParameters(items);
