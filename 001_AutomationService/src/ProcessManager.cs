@@ -77,17 +77,17 @@ namespace Automation.Service
 
             List<TaskSubmitted> submittedTasks = new List<TaskSubmitted>();
 
-            SettingsService SettingsService = new SettingsService();
+            SettingsService settingsService = new SettingsService();
 
             using (AutomationDataContext modelContext = new AutomationDataContext(ConnString.Automation))
             {
                 var result = from m in modelContext.RunLogs
-                             where m.StatusID == 2
+                             where m.StatusID == (byte)StatusID.Queued
                              select new { m.RunID, Task_ContractName = m.Task.ContractName, Task_TaskOptionsXml = m.Task.TaskOptionsXml, m.PriorityID, m.QueueTime, m.TaskID };
 
                 foreach (var task in result)
                 {
-                    string machineToRun = SettingsService.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, task.Task_TaskOptionsXml);
+                    string machineToRun = settingsService.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, task.Task_TaskOptionsXml);
 
                     // A run is kept when its own MachineToRun is empty or equals this machine
                     // name, ignoring case and surrounding spaces. When it is empty, the
@@ -118,7 +118,7 @@ namespace Automation.Service
                 try
                 {
                     var submittedResult = from m in modelContext.RunLogs
-                                          where m.StatusID == 1
+                                          where m.StatusID == (byte)StatusID.Submitted
                                           select new { m.RunID, m.Task.Pooled, m.Task.PoolsCount, Task_ContractName = m.Task.ContractName, Task_TaskOptionsXml = m.Task.TaskOptionsXml, m.PriorityID, m.QueueTime, m.TaskID };
 
                     var allTasks = from m in submittedResult
@@ -129,7 +129,7 @@ namespace Automation.Service
                     {
                         foreach (var task in allTasks)
                         {
-                            string machineToRun = SettingsService.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, task.Task_TaskOptionsXml);
+                            string machineToRun = settingsService.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, task.Task_TaskOptionsXml);
 
                             if (machineToRun != null && machineToRun.Trim().Length > 0 && machineToRun.Trim().ToUpper() != Environment.MachineName.ToUpper())
                             {
@@ -156,7 +156,7 @@ namespace Automation.Service
 
                             //Verify the maximum number. Can be removed for more optimization.
                             var modelCount = (from m in modelContext.RunLogs
-                                              where (m.StatusID == 3 || m.StatusID == 2) && m.TaskID == task.TaskID && m.RunID != task.RunID
+                                              where (m.StatusID == (byte)StatusID.Running || m.StatusID == (byte)StatusID.Queued) && m.TaskID == task.TaskID && m.RunID != task.RunID
                                               select m).Count();
 
                             // For pooled tasks, other runs of the same task in status 2 or 3 use

@@ -55,15 +55,15 @@ namespace Automation.Service.Rutine {
                                     DateTime lastScheduleRun = s.LastScheduleRun ?? s.StartDate ?? s.Created;
                                     switch (s.ScheduleTypeID) {
                                         //Daily
-                                        case 1:
+                                        case (byte)ScheduleTypeID.Daily:
                                             dateInterval = DateInterval.Day;
                                             break;
                                         //Weekly
-                                        case 2:
+                                        case (byte)ScheduleTypeID.Weekly:
                                             dateInterval = DateInterval.WeekOfYear;
                                             break;
                                         //Monthly
-                                        case 3:
+                                        case (byte)ScheduleTypeID.Monthly:
                                             dateInterval = DateInterval.Month;
                                             break;
                                     }
@@ -73,10 +73,10 @@ namespace Automation.Service.Rutine {
                                     // weeks elapsed, 3%2=1, so the schedule is skipped.
                                     if (DateAndTime.DateDiff(dateInterval, lastScheduleRun, DateTime.Now) % s.RecursEvery == 0) {
                                         // Recurring Daily Task
-                                        if (s.ScheduleTypeID == 1) {
+                                        if (s.ScheduleTypeID == (byte)ScheduleTypeID.Daily) {
                                             DayAccurance(s);
                                             // Recurring Weekly Task
-                                        } else if (s.ScheduleTypeID == 2) {
+                                        } else if (s.ScheduleTypeID == (byte)ScheduleTypeID.Weekly) {
                                             switch (DateTime.Today.DayOfWeek) {
                                                 case DayOfWeek.Monday:
                                                     if (!s.Monday) {
@@ -119,7 +119,7 @@ namespace Automation.Service.Rutine {
                                             }
                                             DayAccurance(s);
                                             // Recurring Monthly Task
-                                        } else if (s.ScheduleTypeID == 3) {
+                                        } else if (s.ScheduleTypeID == (byte)ScheduleTypeID.Monthly) {
                                             // Day of month pattern unless TheDay pattern is set
                                             if (!s.TheDay) {
                                                 // Month has the same days
@@ -136,7 +136,7 @@ namespace Automation.Service.Rutine {
                                                 // Day of the month by order number
                                                 if (typeID == (int)ScheduleDayTypeID.day) {
                                                     //last day in month
-                                                    if (orderID == 5) {
+                                                    if (orderID == (int)ScheduleDayOrderID.last) {
                                                         if (DateTime.Now.Day == daysInMonth) {
                                                             DayAccurance(s);
                                                         }
@@ -151,7 +151,7 @@ namespace Automation.Service.Rutine {
                                                     // weekday.
                                                     List<DateTime> weekdays = GetWeekdays(daysInMonth);
                                                     //last weekday in month
-                                                    if (orderID == 5) {
+                                                    if (orderID == (int)ScheduleDayOrderID.last) {
                                                         if (today.Day == weekdays[weekdays.Count() - 1].Day) {
                                                             DayAccurance(s);
                                                         }
@@ -167,7 +167,7 @@ namespace Automation.Service.Rutine {
                                                     // date order.
                                                     List<DateTime> weekendDays = GetWeekends(daysInMonth);
                                                     //last weekendday in month
-                                                    if (orderID == 5) {
+                                                    if (orderID == (int)ScheduleDayOrderID.last) {
                                                         if (today.Day == weekendDays[weekendDays.Count() - 1].Day) {
                                                             DayAccurance(s);
                                                         }
@@ -209,7 +209,7 @@ namespace Automation.Service.Rutine {
                                                     // get a list of day of week (i.e. thursday, wednesday..) grouped by order number
                                                     List<DateTime> specialday = GetSpecialWeekdays(daysInMonth, dayInWeekOfMonth);
                                                     //last day (i.e 2nd Thursday, 3rd wednes..)  in the month
-                                                    if (orderID == 5) {
+                                                    if (orderID == (int)ScheduleDayOrderID.last) {
                                                         if (specialday[specialday.Count() - 1].Day == DateTime.Today.Day) {
                                                             DayAccurance(s);
                                                         }
@@ -231,10 +231,10 @@ namespace Automation.Service.Rutine {
                 // Append for instant run task
                 db.RunLogs.InsertAllOnSubmit(Tasks);
                 // Update all schedule's lastrun on submission after finishing the task
-                foreach (ScheduleToUpdate id in ScheduleToUpdates) {
+                foreach (ScheduleToUpdate update in ScheduleToUpdates) {
                     // Single throws unless exactly one schedule row has this ID.
-                    var tmp = (from p in db.Schedules where p.ScheduleID == id.ScheduleID select p).Single();
-                    tmp.LastScheduleRun = id.LastScheduleTime;
+                    var schedule = (from p in db.Schedules where p.ScheduleID == update.ScheduleID select p).Single();
+                    schedule.LastScheduleRun = update.LastScheduleTime;
                 }
                 // The RunLog rows are inserted and the LastScheduleRun values are saved in one
                 // submit. Only after this does each RunLog carry its RunID, which the parameter
@@ -313,7 +313,7 @@ namespace Automation.Service.Rutine {
             }
             switch (s.OccursEveryTimeTypeID) {
                 //Hours
-                case 1:
+                case (byte)ScheduleTimeTypeID.hour:
                     int hours = 0;
                     if (s.LastScheduleRun != null) {
                         hours = DateAndTime.DateDiff(DateInterval.Hour, s.LastScheduleRun.Value, DateTime.Now);
@@ -330,7 +330,7 @@ namespace Automation.Service.Rutine {
                     }
                     break;
                 //Minutes
-                case 2:
+                case (byte)ScheduleTimeTypeID.minute:
                     int minutes = 0;
                     if (s.LastScheduleRun != null) {
                         minutes = DateAndTime.DateDiff(DateInterval.Minute, s.LastScheduleRun.Value, DateTime.Now);
@@ -344,7 +344,7 @@ namespace Automation.Service.Rutine {
                     }
                     break;
                 //Second
-                case 3:
+                case (byte)ScheduleTimeTypeID.second:
                     int seconds = 0;
                     if (s.LastScheduleRun != null) {
                         seconds = DateAndTime.DateDiff(DateInterval.Second, s.LastScheduleRun.Value, DateTime.Now);
