@@ -322,10 +322,10 @@ namespace Automation.Foundation
          TaskTypeID = new SettingsService().GetOptionXML<int>(SettingStructure.Task.Column.TaskTypeID, task.TaskOptionsXml);
          // Task type 2 is an API call that needs ApiUrl. Type 1 is an executable that needs
          // ExecutablePath. Type 0, the script class, needs neither.
-         if (TaskTypeID == 2)
+         if (TaskTypeID == (int)TaskType.API)
             ApiUrl = new SettingsService()
                                     .GetOptionXML<string>(SettingStructure.Task.Column.ApiUrl, task.TaskOptionsXml);
-        else if (TaskTypeID == 1)
+        else if (TaskTypeID == (int)TaskType.Executable)
             ExecutablePath = new SettingsService()
                                     .GetOptionXML<string>(SettingStructure.Task.Column.ExecutablePath, task.TaskOptionsXml);
          
@@ -424,7 +424,7 @@ namespace Automation.Foundation
          try
          {
             DataTypeSupport supporter = new DataTypeSupport();
-            if (TaskTypeID == 1)
+            if (TaskTypeID == (int)TaskType.Executable)
             {
                paramName = "exeArguments";
                List<ExeArguments> exeArguments = new List<ExeArguments>();
@@ -461,7 +461,7 @@ namespace Automation.Foundation
                prop.SetValue(catalog, ExecutablePath);
             }
 
-            if (TaskTypeID == 2)
+            if (TaskTypeID == (int)TaskType.API)
             {
                var apiParams = string.Empty;
 
@@ -512,7 +512,7 @@ namespace Automation.Foundation
 
             }
 
-            if (TaskTypeID == 0)
+            if (TaskTypeID == (int)TaskType.MEF)
             {
                //Get the fields and properties from the catalog(script's class). Match  
                //the parameters with the script I added 

@@ -130,8 +130,7 @@ namespace Automation.Foundation {
 		}
 
 		public string ReadCache(string key) {
-			String fp = Path.Combine(Directory.GetCurrentDirectory(), SettingsService.RunCashPath, key + ".txt");
-			return (ReadCacheFile(fp));
+			return ReadCacheFile(Path.Combine(Directory.GetCurrentDirectory(), SettingsService.RunCashPath, key + ".txt"));
 		}
 
 		public void WriteCacheFile(string path, string value) {
@@ -159,8 +158,7 @@ namespace Automation.Foundation {
 			}
 		}
 		public string CacheFilePath(string fileName) {
-			String fp = Path.Combine(Directory.GetCurrentDirectory(), SettingsService.RunCashPath, fileName);
-			return fp;
+			return Path.Combine(Directory.GetCurrentDirectory(), SettingsService.RunCashPath, fileName);
 		}
 		/// <summary>
 		/// Get parameter by setting key, run and specified type.
@@ -170,7 +168,6 @@ namespace Automation.Foundation {
 		/// <param name="run_id">Current RUN_ID</param>
 		/// <returns>Value of specified type, or defaul value, or default value of the specified type.</returns>
 		public T GetParameter<T>(string name, long run_id, T defaultValue) {
-			string value = string.Empty;
 			T returnValue;
 			using (AutomationDataContext data = new AutomationDataContext(ConnString.Automation)) {
 				IQueryable<RunParameter> runParameters = from m in data.RunParameters where m.RunID == run_id && m.TaskParameter.ObjectMemberName == name select m;
@@ -234,7 +231,6 @@ namespace Automation.Foundation {
 					}
 				}
 				else {
-					string value = string.Empty;
 					if (settings.Any()) {
 						returnValue = Serialization.DeserializeFromString<T>(settings.Single().ValueXml);
 					}
@@ -474,8 +470,7 @@ namespace Automation.Foundation {
 			else {
 				options.Add(key, value);
 			}
-			string returnValue = Serialization.SerializeToString(options);
-			return returnValue;
+			return Serialization.SerializeToString(options);
 		}
 
 		public bool ExistsOptionXML(string key, string optionsXml) {
@@ -501,8 +496,7 @@ namespace Automation.Foundation {
 				if (options.Count == 0) {
 					return null;
 				}
-				string returnValue = Serialization.SerializeToString(options);
-				return returnValue;
+				return Serialization.SerializeToString(options);
 			}
 			return null;
 		}
@@ -554,8 +548,7 @@ namespace Automation.Foundation {
 				if (options.Count == 0) {
 					return null;
 				}
-				string returnValue = serializer.Serialize(options);
-				return returnValue;
+				return serializer.Serialize(options);
 			}
 			return null;
 		}
@@ -575,8 +568,7 @@ namespace Automation.Foundation {
 			else {
 				options.Add(key, value);
 			}
-			string returnValue = serializer.Serialize(options);
-			return returnValue;
+			return serializer.Serialize(options);
 		}
 		#endregion // Json
 	}

@@ -34,8 +34,7 @@ namespace Automation.Foundation
         if (runLog.Any())
         {
           RunLog rl = runLog.Single();
-          // 4 is the FAILED status, per the existing comment.
-          rl.StatusID = 4; //FAILED status
+          rl.StatusID = (byte)StatusID.Failed;
           rl.Output = htmlMessage;
           rl.EndTime = DateTime.Now;
           dc.SubmitChanges();
@@ -101,8 +100,8 @@ namespace Automation.Foundation
 				int tasktype = new SettingsService().GetOptionXML<int>(SettingStructure.Task.Column.TaskTypeID, taskOptionXml);
 				// Task type from the options XML overrides the stored contract name with a
 				// built-in runner contract.
-				if (tasktype == 1) this.contractName = SettingsService.RunExecOrScriptContractName;
-				if (tasktype == 2) this.contractName = SettingsService.CallApiUrlContractName;
+				if (tasktype == (int)TaskType.Executable) this.contractName = SettingsService.RunExecOrScriptContractName;
+				if (tasktype == (int)TaskType.API) this.contractName = SettingsService.CallApiUrlContractName;
 
 				// Set before GetTask so later failures are also reported to this person.
 				if (args.Length == 2) notifyPerson = args[1];

@@ -249,9 +249,9 @@ namespace Automation.Tests
             var settings = new SettingsService();
             settings.SetSetting(SettingSet.ScheduleTask, parent, SettingStructure.ScheduleTask.Column.LinkedSchedules, new List<ScheduleTaskLinkedSchedule>
             {
-                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = child, EventID = (int)LincedScheduleEventID.OnSuccess },
-                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = onFailure, EventID = (int)LincedScheduleEventID.OnFailure },
-                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = onFlag, EventID = (int)LincedScheduleEventID.OnOutputFlag }
+                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = child, EventID = (int)LinkedScheduleEventID.OnSuccess },
+                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = onFailure, EventID = (int)LinkedScheduleEventID.OnFailure },
+                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = onFlag, EventID = (int)LinkedScheduleEventID.OnOutputFlag }
             });
             settings.SetSetting(SettingSet.ScheduleTask, parent, SettingStructure.ScheduleTask.Column.Users, new List<ScheduleTaskUser>
             {
@@ -295,7 +295,7 @@ namespace Automation.Tests
             int parent = ScheduleTask(parentTask, "quiet parent", parentScript), child = ScheduleTask(childTask, "bare child", childScript);
             new SettingsService().SetSetting(SettingSet.ScheduleTask, parent, SettingStructure.ScheduleTask.Column.LinkedSchedules, new List<ScheduleTaskLinkedSchedule>
             {
-                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = child, EventID = (int)LincedScheduleEventID.OnSuccess }
+                new ScheduleTaskLinkedSchedule { LinkedScheduleTaskID = child, EventID = (int)LinkedScheduleEventID.OnSuccess }
             });
             Assert.True(new ServiceMethods().RunSchedule(parent));
             Assert.Equal((byte)StatusID.Completed, RunTask(LastRun(parentTask)).StatusID);

@@ -20,7 +20,7 @@ namespace Automation.Foundation.API
             var rlist = new List<Running>();
             using (var db = new AutomationDataContext(ConnString.Automation))
             {
-                var list = db.RunLogs.Where(m => m.StatusID == 3).Select(m => new { m.RunID, m.ProcessID });
+                var list = db.RunLogs.Where(m => m.StatusID == (byte)StatusID.Running).Select(m => new { m.RunID, m.ProcessID });
 
                 foreach (var r in list)
                 {
@@ -50,7 +50,7 @@ namespace Automation.Foundation.API
             var tt = new Tasks();
             // Queues the task with no parameters. The result is always true, because nothing here
             // reports a failure from Add.
-            tt.Add(taskID, 2, string.Empty);
+            tt.Add(taskID, (byte)PriorityID.High, string.Empty);
 
             return true;
 
@@ -81,7 +81,7 @@ namespace Automation.Foundation.API
             }
 
             var tt = new Tasks();
-            tt.Add(taskID, 2, string.Empty, pl);
+            tt.Add(taskID, (byte)PriorityID.High, string.Empty, pl);
             return true;
         }
         /// <summary>
@@ -140,7 +140,7 @@ namespace Automation.Foundation.API
                 runLog.TaskID = scheduleTask.TaskID;
                 runLog.PriorityID = scheduleTask.PriorityID;
                 runLog.Comment = scheduleTask.Comment;
-                runLog.StatusID = (byte)(int)StatusID.Queued;
+                runLog.StatusID = (byte)StatusID.Queued;
                 runLog.QueueTime = System.DateTime.Now;
                 // Scheduled is false for a manual start, so GetScheduleName returns an empty
                 // string for these runs.
@@ -176,8 +176,7 @@ namespace Automation.Foundation.API
                 // with it.
                 db.SubmitChanges();
                 // parameters
-                var executeSPSQL = SettingsService.UpdateParametersCommand;
-                db.ExecuteCommand(string.Format(executeSPSQL, runLog.RunID, scheduleTaskID));
+                db.ExecuteCommand(string.Format(SettingsService.UpdateParametersCommand, runLog.RunID, scheduleTaskID));
 
             }
             return true;
@@ -242,11 +241,11 @@ namespace Automation.Foundation.API
                     var settingsService = new SettingsService();
                     found = true;
                     var runLog = runLogs.Single();
-                    runLog.StatusID = (byte)(int)statusID;
+                    runLog.StatusID = (byte)statusID;
                     runLog.EndTime = DateTime.Now;
                     // Once the run is Running, the "Waiting to run on" note added when it was
                     // queued is removed.
-                    if (runLog.StatusID == (byte)(int)StatusID.Running)
+                    if (runLog.StatusID == (byte)StatusID.Running)
                     {
                         runLog.RunOptionsXml = settingsService.DeleteOptionXML(SettingStructure.Run.Column.WaitingMachineMessage, runLog.RunOptionsXml);
                     }
@@ -330,21 +329,21 @@ namespace Automation.Foundation.API
                                 // Skips completion links when the run failed and failure links
                                 // when it completed. Any other event on the link falls through to
                                 // the next check.
-                                if ((run.StatusID == (int)StatusID.Failed && linkedSchedule.EventID == (int)LincedScheduleEventID.OnSuccess) ||
-                                    (run.StatusID == (int)StatusID.Completed && linkedSchedule.EventID == (int)LincedScheduleEventID.OnFailure))
+                                if ((run.StatusID == (int)StatusID.Failed && linkedSchedule.EventID == (int)LinkedScheduleEventID.OnSuccess) ||
+                                    (run.StatusID == (int)StatusID.Completed && linkedSchedule.EventID == (int)LinkedScheduleEventID.OnFailure))
                                     continue;
 
-                                // A CompletedCustom link starts only when the caller passes
+                                // An OnOutputFlag link starts only when the caller passes
                                 // runOutputFlag as true.
-                                if (linkedSchedule.EventID == (int)LincedScheduleEventID.OnOutputFlag && !runOutputFlag)
+                                if (linkedSchedule.EventID == (int)LinkedScheduleEventID.OnOutputFlag && !runOutputFlag)
                                     continue;
 
-                                var lstParent = context.ScheduleTasks.FirstOrDefault(m => m.ScheduleTaskID == linkedSchedule.LinkedScheduleTaskID);
+                                var linkedScheduleTask = context.ScheduleTasks.FirstOrDefault(m => m.ScheduleTaskID == linkedSchedule.LinkedScheduleTaskID);
 
                                 // The linked schedule no longer exists, so it is dropped from the
                                 // parent's stored list. An empty list removes the setting column
                                 // entirely rather than storing an empty list.
-                                if (lstParent == null)
+                                if (linkedScheduleTask == null)
                                 {
                                     //remove schedule where the schedule deleted by the user
                                     linkedSchedules.RemoveAll(m => m.LinkedScheduleTaskID == linkedSchedule.LinkedScheduleTaskID);
@@ -369,10 +368,10 @@ namespace Automation.Foundation.API
                                 var ls = context.ScheduleTasks.FirstOrDefault(m => m.ScheduleTaskID == run.ScheduleTaskID);
                                 var l = "Started by the schedule: \"" + ls.ScheduleTaskName + "\" of \"" + ls.Task.TaskName + "\" task from \"" + ls.Task.TaskCategory.CategoryName + "\" category. (ID:" + run.ScheduleTaskID.ToString() + ")<br/>";
                                 var runLog = new RunLog();
-                                runLog.TaskID = lstParent.TaskID;
-                                runLog.PriorityID = lstParent.PriorityID;
-                                runLog.Comment = l + "<br/>" + lstParent.Comment;
-                                runLog.StatusID = (byte)(int)StatusID.Queued;
+                                runLog.TaskID = linkedScheduleTask.TaskID;
+                                runLog.PriorityID = linkedScheduleTask.PriorityID;
+                                runLog.Comment = l + "<br/>" + linkedScheduleTask.Comment;
+                                runLog.StatusID = (byte)StatusID.Queued;
                                 runLog.QueueTime = System.DateTime.Now;
                                 // Child runs are marked Scheduled. Runs started by RunSchedule are
                                 // not, and GetScheduleName relies on this flag.
@@ -381,7 +380,7 @@ namespace Automation.Foundation.API
                                 // the notify-only-user emails point to the same person.
                                 runLog.UserID = run.UserID;
                                 runLog.ScheduleTaskID = linkedSchedule.LinkedScheduleTaskID;
-                                foreach (var pr in lstParent.ScheduleTaskParameters)
+                                foreach (var pr in linkedScheduleTask.ScheduleTaskParameters)
                                 {
                                     var rp = new RunParameter();
                                     rp.ParameterID = pr.ParameterID;
@@ -411,14 +410,13 @@ namespace Automation.Foundation.API
 
                                 // Runs after the insert, since the command is formatted with the
                                 // new RunID and the linked schedule ID.
-                                var executeSPSQL = SettingsService.UpdateParametersCommand;
-                                context.ExecuteCommand(string.Format(executeSPSQL, runLog.RunID, linkedSchedule.LinkedScheduleTaskID));
+                                context.ExecuteCommand(string.Format(SettingsService.UpdateParametersCommand, runLog.RunID, linkedSchedule.LinkedScheduleTaskID));
 
                                 runDescription +=
                                     "Linked schedule \"" +
-                                    lstParent.ScheduleTaskName + "\" of \"" +
-                                    lstParent.Task.TaskName + "\" task from \"" +
-                                    lstParent.Task.TaskCategory.CategoryName + "\" category has been submitted. (ID:" + linkedSchedule.LinkedScheduleTaskID.ToString() + ")<BR/>";
+                                    linkedScheduleTask.ScheduleTaskName + "\" of \"" +
+                                    linkedScheduleTask.Task.TaskName + "\" task from \"" +
+                                    linkedScheduleTask.Task.TaskCategory.CategoryName + "\" category has been submitted. (ID:" + linkedSchedule.LinkedScheduleTaskID.ToString() + ")<BR/>";
                             }
                             // Saves the RunOptionsXml cache keys set on each child run after its
                             // first submit.
@@ -504,7 +502,7 @@ namespace Automation.Foundation.API
                 {
                     found = true;
                     var runLog = runLogs.Single();
-                    runLog.StatusID = (byte)(int)statusID;
+                    runLog.StatusID = (byte)statusID;
                     runLog.Output = runLog.Output + "<BR/><span style=\"font-family:Times New Roman;\">" + message.ToString().Replace("\n", "<BR/>") + "</span>";
                     runLog.EndTime = DateTime.Now;
                     db.SubmitChanges();
@@ -660,13 +658,13 @@ namespace Automation.Foundation.API
         /// <summary>
         /// Get task category name
         /// </summary>
-        /// <param name="сategoryID"></param>
+        /// <param name="categoryID"></param>
         /// <returns></returns>
-        public string GetCategoryName(int сategoryID)
+        public string GetCategoryName(int categoryID)
         {
             using (var context = new AutomationDataContext(ConnString.Automation))
             {
-                return context.TaskCategories.Single(m => m.CategoryID == сategoryID).CategoryName;
+                return context.TaskCategories.Single(m => m.CategoryID == categoryID).CategoryName;
             }
         }
         /// <summary>

@@ -32,7 +32,7 @@ namespace Automation.Foundation.AdminTasks
             Init();
             // Pulls the run with its user, task and category in one query. There is at most one
             // row per RunID.
-            var proccess = (from m in dataContext.RunLogs
+            var run = (from m in dataContext.RunLogs
                             where m.RunID == run_id
                             select new
                             {
@@ -47,27 +47,27 @@ namespace Automation.Foundation.AdminTasks
                             }).SingleOrDefault();
             string r = string.Empty;
             AddMessage("");
-            if (proccess != null)
+            if (run != null)
             {
                 int pid = 0;
                 // A finished run has no process to end; its status name is reported and pid stays
                 // 0.
-                if (proccess.StatusID == (int)StatusID.Completed || proccess.StatusID == (int)StatusID.Failed)
+                if (run.StatusID == (int)StatusID.Completed || run.StatusID == (int)StatusID.Failed)
                 {
-                    r = "Task with StatusID " + Lookups.Statuses.Single(m => m.StatusID == proccess.StatusID).StatusName + " was removed";
+                    r = "Task with StatusID " + Lookups.Statuses.Single(m => m.StatusID == run.StatusID).StatusName + " was removed";
                 }
                 else
                 {
                     // For a run still in progress, ProcessID must be set, or .Value throws.
-                    pid = proccess.ProcessID.Value;
+                    pid = run.ProcessID.Value;
                     AddMessage("Try to end the task with ID: " + run_id.ToString() +
                         ", Process ID: " + pid.ToString() +
                         "");
-                    AddMessage("Started at: " + proccess.StartTime.ToString() + " by " + proccess.UserName);
+                    AddMessage("Started at: " + run.StartTime.ToString() + " by " + run.UserName);
                 }
-                AddMessage("Task: " + proccess.TaskName + " (" + proccess.TaskID.ToString() + ")");
-                AddMessage("Project: " + proccess.CategoryName + " (" + proccess.CategoryID.ToString() + ")");
-                var tasks = dataContext.RunLogs.Single(m => m.RunID == run_id);
+                AddMessage("Task: " + run.TaskName + " (" + run.TaskID.ToString() + ")");
+                AddMessage("Project: " + run.CategoryName + " (" + run.CategoryID.ToString() + ")");
+                var runLog = dataContext.RunLogs.Single(m => m.RunID == run_id);
                 if (pid > 0)
                 {
                     // The process is ended only when its name also starts with the executable
@@ -94,9 +94,9 @@ namespace Automation.Foundation.AdminTasks
                 }
                 // The run is marked Failed whatever happened: already finished, process ended, or
                 // process not found.
-                tasks.StatusID = (int)StatusID.Failed;
-                tasks.EndTime = DateTime.Now;
-                tasks.Output = tasks.Output + "<br/>" + r;
+                runLog.StatusID = (int)StatusID.Failed;
+                runLog.EndTime = DateTime.Now;
+                runLog.Output = runLog.Output + "<br/>" + r;
                 dataContext.SubmitChanges();
             }
             else

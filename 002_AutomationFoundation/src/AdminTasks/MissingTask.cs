@@ -44,7 +44,7 @@ namespace Automation.Foundation.AdminTasks
                     bool isAssembly = false;
                     try
                     {
-                        AssemblyName testAssembly = AssemblyName.GetAssemblyName(path);
+                        AssemblyName.GetAssemblyName(path);
                         isAssembly = true;
                     }
                     catch (System.IO.FileNotFoundException)

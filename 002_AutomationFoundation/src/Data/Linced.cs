@@ -15,7 +15,7 @@ namespace Automation.Foundation.Data
     /// <summary>
     /// When a linked task fires; numbered from 0.
     /// </summary>
-    public enum LincedScheduleEventID
+    public enum LinkedScheduleEventID
     {
         OnSuccess = 0,
         OnFailure,

@@ -161,7 +161,7 @@ namespace Automation.Foundation.Data
         public static readonly List<DataTypeItem> ParameterDataTypes = System.Enum.GetValues(typeof(ParameterDataTypeID)).Cast<ParameterDataTypeID>()
             .Select(m => new DataTypeItem { DataTypeID = (int)m, DataTypeName = m.ToString() }).OrderBy(m => m.DataTypeID).ToList();
 
-        public static readonly List<LinkedScheduleEventItem> LinkedScheduleEvents = System.Enum.GetValues(typeof(LincedScheduleEventID)).Cast<LincedScheduleEventID>()
+        public static readonly List<LinkedScheduleEventItem> LinkedScheduleEvents = System.Enum.GetValues(typeof(LinkedScheduleEventID)).Cast<LinkedScheduleEventID>()
             .Select(m => new LinkedScheduleEventItem { EventID = (int)m, Name = m.ToString() }).ToList();
 
         public static readonly List<LookupItem> TextModes = Items(typeof(InterfaceType)).Where(m => m.Value == (int)InterfaceType.TextBox || m.Value == (int)InterfaceType.TextArea || m.Value == (int)InterfaceType.Secret).ToList();
