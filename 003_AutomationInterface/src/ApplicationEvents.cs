@@ -24,7 +24,7 @@ namespace Automation.Interface
 		{
 			try
 			{
-				ApplicationError lTmpAppEvents = new ApplicationError();
+				ApplicationError lTmpAppError = new ApplicationError();
 				SettingsService lTmpSettingsService = new SettingsService();
 				string lTmpErrorEmail = lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.EmailDefaultToError);
 				if (lTmpErrorEmail.Trim().Length == 0)
@@ -32,7 +32,7 @@ namespace Automation.Interface
 					lTmpErrorEmail = lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.EmailDefaultTo);
 				}
 
-				Email.Send(lTmpErrorEmail, ErrorMsgSubject, lTmpAppEvents.Error);
+				Email.Send(lTmpErrorEmail, ErrorMsgSubject, lTmpAppError.Error);
 			}
 			catch(Exception lTmpE)
 			{

@@ -20,10 +20,10 @@ namespace Automation.Interface
 		protected void Page_Load(object sender, EventArgs e)
 		{
 			//  Set visiblity of admin menu (only if member of admin role)
-			((RadMenuItem)((RadMenu)FindControl("rmNavigate")).Items.First(m => m.Text == "Admin")).Visible = userInfo.IsInRole(RoleID.Admin);
+			((RadMenu)FindControl("rmNavigate")).Items.First(m => m.Text == "Admin").Visible = userInfo.IsInRole(RoleID.Admin);
 
 			//  Set visibility of tasks based on admin and developer
-			((RadMenuItem)((RadMenu)FindControl("rmNavigate")).Items.First(m => m.Text == "Tasks")).Visible = userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Developer);
+			((RadMenu)FindControl("rmNavigate")).Items.First(m => m.Text == "Tasks").Visible = userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Developer);
 
 			//  Set user name on header
 			lblName.Text = UserInfo.AccountName;
@@ -38,7 +38,7 @@ namespace Automation.Interface
 			//  Set skin
 			SettingsService lTmpSettingsService = new SettingsService();
 			var lTmpSkins = SkinRegistrar.GetEmbeddedSkinNames(typeof(RadGrid));
-			string lTmpSkin = (string)lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.DesignSkin, Foundation.Data.SettingStructure.Application.Default.DesignSkin);
+			string lTmpSkin = lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.DesignSkin, Foundation.Data.SettingStructure.Application.Default.DesignSkin);
 			if (!lTmpSkins.Contains(lTmpSkin))
 			{
 				lTmpSkin = "Default";

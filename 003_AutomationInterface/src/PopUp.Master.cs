@@ -16,7 +16,7 @@ namespace Automation.Interface
 			//  Set skin
 			SettingsService lTmpSettingsService = new SettingsService();
 			var lTmpSkins = SkinRegistrar.GetEmbeddedSkinNames(typeof(RadGrid));
-			string lTmpSkin = (string)lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.DesignSkin, Foundation.Data.SettingStructure.Application.Default.DesignSkin);
+			string lTmpSkin = lTmpSettingsService.GetSetting<string>(Foundation.Data.SettingStructure.Application.Column.DesignSkin, Foundation.Data.SettingStructure.Application.Default.DesignSkin);
 			if (!lTmpSkins.Contains(lTmpSkin))
 			{
 				lTmpSkin = "Default";

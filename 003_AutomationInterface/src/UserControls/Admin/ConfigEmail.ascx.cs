@@ -154,12 +154,12 @@ namespace Automation.Interface.UserControls.Admin
             mail.Port = port;
             mail.Login = rtbLogin.Text;
             mail.EnableSsl = cbEnableSsl.Checked;           
-            // Only the password is encrypted by the page itself; the whole setting is also saved
-            // as Encrypted.
+            // Only the password is encrypted by the page itself; the whole setting is saved with the
+            // SMTP key type.
             mail.Password = Foundation.Common.Encryption.Encrypt(rtbPassword.Text, true);
 
-            // Addresses use the Encrypted key type, subjects use Protected, and the task-log flag
-            // and footer use AppKey.
+            // Addresses use the SMTP key type, subjects use EmailSubject, and the task-log flag
+            // and footer use General.
             settings.SetSetting(SettingStructure.Application.Column.EmailSettings, mail, SettingKeyType.SMTP);
             settings.SetSetting(SettingStructure.Application.Column.EmailDefaultFrom, rtbDefaultfromEmail.Text, SettingKeyType.SMTP);
             settings.SetSetting(SettingStructure.Application.Column.EmailDefaultTo, rtbDefaultToEmail.Text, SettingKeyType.SMTP);

@@ -101,7 +101,7 @@ namespace Automation.Interface.UserControls.Common
             // unbound.
             if (Int32.TryParse(rcbCategory.SelectedValue, out categoryID))
             {
-                // SuperUsers and Administrators see every task in the category; the filters here
+                // Developers and Admins see every task in the category; the filters here
                 // match FillCategories so the two lists agree.
                 var tasks = 
                     (!userInfo.IsInRole(RoleID.Developer) && !userInfo.IsInRole(RoleID.Admin)) 

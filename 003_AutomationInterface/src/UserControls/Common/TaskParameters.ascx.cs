@@ -109,17 +109,17 @@ namespace Automation.Interface.UserControls.Common
                     {
                         // A file input cannot be pre-filled in the browser. A saved file is read
                         // back from the schedule in CanAdd instead.
-                        case 8 : { break; }     // Upload File
-                        case 3 : // List
+                        case (short)InterfaceType.FileUpload : { break; }
+                        case (short)InterfaceType.DropDown :
                              ((RadComboBox)ctrl).SelectedValue = dataTypeSupport.GetValue(value.Single().Value, DataTypeID).ToString(); break;
-                        case 2 : // CheckBox
+                        case (short)InterfaceType.Checkbox :
                              ((CheckBox)ctrl).Checked = (bool)dataTypeSupport.GetValue(value.Single().Value, DataTypeID); break;
-                        case 4 : // DateTime
+                        case (short)InterfaceType.DateTime :
                              ((RadDateTimePicker)ctrl).SelectedDate = (DateTime) dataTypeSupport.GetValue(value.Single().Value, DataTypeID); break;
                         // A saved password is not written into the page either; a box left empty
                         // keeps it in CanAdd.
-                        case 7 : break;         // Password
-                        case 5 : // TextBox MultiLine
+                        case (short)InterfaceType.Secret : break;
+                        case (short)InterfaceType.TextArea :
                              ((TextBox) ctrl).Text = dataTypeSupport.GetValue(value.Single().Value, DataTypeID).ToString(); break;
                         default : // TextBox
                             ((RadTextBox) ctrl).Text = dataTypeSupport.GetValue(value.Single().Value, DataTypeID).ToString(); break;
@@ -159,25 +159,25 @@ namespace Automation.Interface.UserControls.Common
                 switch (InterfaceTypeID)
                 {
                     // The default type has no input, so its row gives no value.
-                    case -1: // Default RadTextBox
+                    case (short)InterfaceType.Empty:
                       isEmptyValue = false; 
                       continue;
-                    case 3 : // List
+                    case (short)InterfaceType.DropDown :
                       dataValue = ((RadComboBox)ctrl).SelectedValue;
                       // An empty selection is the blank item that ItemCreated inserts for optional
                       // lists.
                       isEmptyValue = (string)dataValue == string.Empty; 
                       break;
-                    case 2 : // CheckBox
+                    case (short)InterfaceType.Checkbox :
                       dataValue = ((CheckBox)ctrl).Checked;
                       // A checkbox always has a value, so it can never fail the required check.
                       isEmptyValue = false; 
                       break;
-                    case 4 : // DateTime
+                    case (short)InterfaceType.DateTime :
                       dataValue = ((RadDateTimePicker)ctrl).SelectedDate;
                       isEmptyValue = dataValue == null;
                       break;
-                    case 8 : // Upload File
+                    case (short)InterfaceType.FileUpload :
                         var uploadedFile = ((RadAsyncUpload) ctrl).UploadedFiles;
                         // Only the first upload is used; ItemCreated limits the input to one file.
                         if (uploadedFile.Count > 0)
@@ -201,11 +201,11 @@ namespace Automation.Interface.UserControls.Common
                             }
                         }
                         break;
-                    case 5 :  // TextBox MultiLine
-                    case 7 :  // Password
+                    case (short)InterfaceType.TextArea :
+                    case (short)InterfaceType.Secret :
                       dataValue = ((TextBox)ctrl).Text.Trim();
                       isEmptyValue = dataValue.ToString().Length == 0;
-                      var savedPassword = InterfaceTypeID == 7 && isEmptyValue && this.Schedule && this.ScheduleTaskID != -1 ?
+                      var savedPassword = InterfaceTypeID == (short)InterfaceType.Secret && isEmptyValue && this.Schedule && this.ScheduleTaskID != -1 ?
                           dataContext.ScheduleTaskParameters.SingleOrDefault(m => m.ScheduleTaskID == ScheduleTaskID && m.ParameterID == ParameterID) : null;
                       if (savedPassword != null)
                       {
@@ -241,55 +241,55 @@ namespace Automation.Interface.UserControls.Common
                       // Validate
                       switch (intVal)
                       {
-                          case 8 : // Binary
-                          case 11 : // XML
-                          case 12 : // XML
+                          case (int)ParameterDataTypeID.String :
+                          case (int)ParameterDataTypeID.HttpHeader :
+                          case (int)ParameterDataTypeID.EnvironmentVariable :
                                 valueToValidate = dataValue.ToString();
                                 valueValidationRes = true;
                                 break;
-                          case 6 : // Int
+                          case (int)ParameterDataTypeID.Int :
                             valueValidationRes = int.TryParse(dataValue.ToString(), out intVal);
                             valueToValidate = intVal;
                             break;
-                          case 5 : // Money
+                          case (int)ParameterDataTypeID.Double :
                             double money;
                             valueValidationRes = double.TryParse(dataValue.ToString(), out money);
                             valueToValidate = money;
                             break;
-                          case 7 : // Long
+                          case (int)ParameterDataTypeID.Long :
                             long longVal;
                             valueValidationRes = long.TryParse(dataValue.ToString(), out longVal);
                             valueToValidate = longVal;
                             break;
-                          case 4 : // DateTime
+                          case (int)ParameterDataTypeID.Datetime :
                             DateTime dateTimeVal;
                             valueValidationRes = DateTime.TryParse(dataValue.ToString(), out dateTimeVal);
                             valueToValidate = dateTimeVal;
                             break;
-                          case 1 :
+                          case (int)ParameterDataTypeID.Bool :
                             bool boolVal;
                             valueValidationRes = bool.TryParse(dataValue.ToString(), out boolVal);
                             valueToValidate = boolVal;
                             break;
-                          case 3 :
+                          case (int)ParameterDataTypeID.Byte :
                             byte byteVal;
                             valueValidationRes = byte.TryParse(dataValue.ToString(), out byteVal);
                             valueToValidate = byteVal;
                             break;
-                          case 2 :
+                          case (int)ParameterDataTypeID.Short :
                             short shortVal;
                             valueValidationRes = short.TryParse(dataValue.ToString(), out shortVal);
                             valueToValidate = shortVal;
                             break;
                           // Passes only when the upload or stored file produced at least one byte.
-                          case 9 :  // Attachment (fake upload)
+                          case (int)ParameterDataTypeID.Bytes :  // Attachment (fake upload)
                             valueValidationRes = dataValue != null && ((byte[])dataValue).Count() > 0;
                             valueToValidate = dataValue;
                             isFile = true;
                             break;
                           // A list of files, as the Load Task Files task takes it: the uploaded file,
                           // or the list stored with the schedule.
-                          case 10 :
+                          case (int)ParameterDataTypeID.Complex :
                             valueValidationRes = true;
                             valueToValidate = upload == null ? dataValue : new List<TaskFile> { new TaskFile { FileName = upload.GetName(), FileExtention = upload.GetExtension(),
                                 FileNameWithoutExtension = upload.GetNameWithoutExtension(), ContentType = upload.ContentType, ContentLenght = upload.ContentLength, Content = (byte[])dataValue } };
@@ -349,20 +349,20 @@ namespace Automation.Interface.UserControls.Common
                 pickList = pickList.OrderBy(m => m.ListOrder).ToList();
                 // A nonzero ParameterType makes the value fixed: list and text inputs are
                 // disabled.
-                var isList = settingService.GetSetting(SettingSet.Parameter, parameterID,
-                            Foundation.Data.SettingStructure.Parameter.Column.ParameterType, 0) != 0;
+                var isLocked = settingService.GetSetting(SettingSet.Parameter, parameterID,
+                            Foundation.Data.SettingStructure.Parameter.Column.ParameterType, (int)ParameterType.Open) != (int)ParameterType.Open;
 
                 switch (InterfaceTypeID)
                 {
-                    case -1 : break;                                    // Default           
-                    case 3 :                                            // List (RadComboBox)
+                    case (short)InterfaceType.Empty : break;
+                    case (short)InterfaceType.DropDown :
                         var comboBox = new RadComboBox();
                          comboBox.Width = Unit.Percentage(100);
                          comboBox.DropDownAutoWidth = RadComboBoxDropDownAutoWidth.Enabled;
                         // Optional, editable lists get a blank first item so "no value" can be
                         // picked. AppendDataBoundItems keeps that item when the pick list is bound
                         // after it.
-                        if ((bool)editItem.GetDataKeyValue("Required") == false && isList == false)
+                        if ((bool)editItem.GetDataKeyValue("Required") == false && isLocked == false)
                         {
                             comboBox.Items.Insert(0, new RadComboBoxItem(string.Empty));
                             comboBox.AppendDataBoundItems = true;
@@ -372,15 +372,15 @@ namespace Automation.Interface.UserControls.Common
                         comboBox.DataValueField = "Value";
                         comboBox.ID = valueControlName;
                         // A disabled combo still posts its selection back, so CanAdd can read it.
-                        comboBox.Enabled = isList == false;
+                        comboBox.Enabled = isLocked == false;
                         phValue.Controls.Add(comboBox);
                         break;
-                    case 2 :                                           // CheckBox
+                    case (short)InterfaceType.Checkbox :
                         var checkBox = new CheckBox();
                         checkBox.ID = valueControlName;
                         phValue.Controls.Add(checkBox);
                         break;
-                    case 4 :                                           // DateTime 
+                    case (short)InterfaceType.DateTime :
                         var dateTimePicker = new RadDateTimePicker();
                         // Starts empty so an unset date reads as null and fails the required
                         // check.
@@ -388,33 +388,33 @@ namespace Automation.Interface.UserControls.Common
                         dateTimePicker.ID = valueControlName;
                         phValue.Controls.Add(dateTimePicker);
                         break;
-                    case 8 :   // Upload file
+                    case (short)InterfaceType.FileUpload :
                         var asyncUpload = new RadAsyncUpload();
                         // Only one file per parameter; CanAdd reads UploadedFiles[0].
                         asyncUpload.MaxFileInputsCount = 1;
                         asyncUpload.ID = valueControlName;
                         phValue.Controls.Add(asyncUpload);
                         break;
-                    case 5 :   // TextBox MultiLine
+                    case (short)InterfaceType.TextArea :
                         var txt = new TextBox();
                         txt.Width = Unit.Percentage(99);
                         txt.Rows = 3;
                         txt.ID = valueControlName;
                         txt.TextMode = TextBoxMode.MultiLine;
-                        txt.Enabled = isList == false;
+                        txt.Enabled = isLocked == false;
                         if (pickList.Count == 1)
                         {
                           txt.Text = pickList[0].Value.ToString();
                         }
                         phValue.Controls.Add(txt);
                         break;
-                    case 7 :   // Password
+                    case (short)InterfaceType.Secret :
                         var pwd = new TextBox();
                         pwd.Width = Unit.Percentage(99);
                         pwd.Height = Unit.Pixel(18);
                         pwd.ID = valueControlName;
                         pwd.TextMode = TextBoxMode.Password;
-                        pwd.Enabled = isList == false;
+                        pwd.Enabled = isLocked == false;
                         if (pickList.Count == 1)
                         {
                           pwd.Text = pickList[0].Value.ToString();
@@ -428,7 +428,7 @@ namespace Automation.Interface.UserControls.Common
                         var textBox = new RadTextBox();
                         textBox.Width = Unit.Percentage(100);
                         textBox.ID = valueControlName;
-                        textBox.Enabled = isList == false;
+                        textBox.Enabled = isLocked == false;
                         if (pickList.Count == 1)
                         {
                           textBox.Text = pickList[0].Value.ToString();

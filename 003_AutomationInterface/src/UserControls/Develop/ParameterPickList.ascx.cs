@@ -120,8 +120,8 @@ namespace Automation.Interface.UserControls.Develop
                 dataContext.SubmitChanges();
             }
 
-            // At one item or fewer the interface falls back to Default. This only happens when it
-            // is currently PickList, so any other interface type chosen elsewhere is kept.
+            // At one item or fewer the interface falls back to TextBox. This only happens when it
+            // is currently DropDown, so any other interface type chosen elsewhere is kept.
             if (parameters.Count <= 1)
             {
                 var myparameter = dataContext.TaskParameters.Single(m => m.ParameterID == ParameterID);

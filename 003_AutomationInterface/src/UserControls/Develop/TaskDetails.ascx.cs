@@ -122,7 +122,7 @@ namespace Automation.Interface.UserControls.Develop
                 SetCustomSubjects(cbCustomSubjects.Checked);
                 SetCustomAccount(cbCustomAccount.Checked);
             }
-            TypeOfDbServerControlsEnabled();
+            TypeOfTaskControlsVisible();
         }
 
         void SetCustomSubjects(bool cbChecked)
@@ -503,7 +503,7 @@ namespace Automation.Interface.UserControls.Develop
             SetCustomAccount(cbCustomAccount.Checked);
         }
 
-        void TypeOfDbServerControlsEnabled()
+        void TypeOfTaskControlsVisible()
         {
             if (rcbTaskType.SelectedValue == ((int)TaskType.Executable).ToString())
             {
@@ -555,10 +555,10 @@ namespace Automation.Interface.UserControls.Develop
             {
                 if (Request.QueryString["CategoryID"] != null)
                 {
-                    int _task_id = -1;
-                    if (int.TryParse(Request.QueryString["CategoryID"], out _task_id))
+                    int _category_id = -1;
+                    if (int.TryParse(Request.QueryString["CategoryID"], out _category_id))
                     {
-                        return _task_id;
+                        return _category_id;
                     }
                     else
                     {
@@ -572,7 +572,7 @@ namespace Automation.Interface.UserControls.Develop
         protected void rcbTaskType_SelectedIndexChanged(object sender, RadComboBoxSelectedIndexChangedEventArgs e)
         {
             lblError.Text = string.Empty;
-            TypeOfDbServerControlsEnabled();
+            TypeOfTaskControlsVisible();
         }
     }
 }

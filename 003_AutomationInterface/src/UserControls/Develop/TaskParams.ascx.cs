@@ -95,7 +95,7 @@ namespace Automation.Interface.UserControls.Develop
                   PickListAction = settings.Exists(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList) ? "Edit" : "Add",
                   ItemCount = settings.Exists(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList) ? settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList).Count.ToString() : String.Empty,
                   NoItems = settings.Exists(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList) && (settings.GetSetting<List<ParameterItem>>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.PickList).Count < 1),
-                  Locked = settings.GetSetting<int>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.ParameterType, 0) != 0
+                  Locked = settings.GetSetting<int>(SettingSet.Parameter, m.ParameterID, SettingStructure.Parameter.Column.ParameterType, (int)ParameterType.Open) != (int)ParameterType.Open
               })).ToList();
 
             rgParameters.DataSource = parameters;
@@ -161,12 +161,12 @@ namespace Automation.Interface.UserControls.Develop
         protected void dropDownList_SelectedIndexChanged(object sender, RadComboBoxSelectedIndexChangedEventArgs e)
         {
             RadComboBox dropDownList = (RadComboBox)sender;
-            Int16 dataTypeID = System.Convert.ToInt16(dropDownList.SelectedValue);
+            Int16 interfaceTypeID = System.Convert.ToInt16(dropDownList.SelectedValue);
             GridDataItem item = (GridDataItem)dropDownList.NamingContainer;
             int parameterID = (int)rgParameters.MasterTableView.DataKeyValues[item.ItemIndex]["ParameterID"];
             TaskParameter taskParameter = dataContext.TaskParameters.Single(m => m.ParameterID == parameterID);
 
-            taskParameter.InterfaceTypeID = dataTypeID;
+            taskParameter.InterfaceTypeID = interfaceTypeID;
             dataContext.SubmitChanges();
         }
 
@@ -418,7 +418,7 @@ namespace Automation.Interface.UserControls.Develop
             bool locked = (sender as CheckBox).Checked;
             GridDataItem gridDataItem = ((sender as CheckBox).NamingContainer) as GridDataItem;
             int parameterID = (int)gridDataItem.GetDataKeyValue("ParameterID");
-            settings.SetSetting(SettingSet.Parameter, parameterID, SettingStructure.Parameter.Column.ParameterType, (locked != false) ? 1 : 0);
+            settings.SetSetting(SettingSet.Parameter, parameterID, SettingStructure.Parameter.Column.ParameterType, (locked != false) ? (int)ParameterType.Locked : (int)ParameterType.Open);
         }
 
         protected void rgParameters_RowDrop(object sender, GridDragDropEventArgs e)

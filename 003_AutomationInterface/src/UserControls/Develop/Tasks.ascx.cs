@@ -152,9 +152,9 @@ namespace Automation.Interface.UserControls.Develop
                 GridDataItem item = e.Item as GridDataItem;
                 // The task name is JavaScript-encoded because it is placed inside a quoted string
                 // in the onclick confirm script.
-                string guid = (string)item["TaskName"].Text;
+                string taskName = item["TaskName"].Text;
                 LinkButton lb = item.FindControl("lbDelete") as LinkButton;
-                lb.Attributes["onclick"] = "return confirm('Are you sure you want to delete " + HttpUtility.JavaScriptStringEncode(guid) + " task?')";
+                lb.Attributes["onclick"] = "return confirm('Are you sure you want to delete " + HttpUtility.JavaScriptStringEncode(taskName) + " task?')";
             }
         }
 

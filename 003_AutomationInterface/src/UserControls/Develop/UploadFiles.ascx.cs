@@ -75,17 +75,16 @@ namespace Automation.Interface.UserControls.Develop
             if (tasks.Any())
             {
                 Automation.Foundation.Data.Task task = tasks.First();
-                int taskId = task.TaskID;
                 RunLog log = new RunLog();
-                log.TaskID = taskId;
-                log.StatusID = 1;
+                log.TaskID = task.TaskID;
+                log.StatusID = (byte)StatusID.Submitted;
 
                 // Binary [0] - TaskFile[]
                 RunParameter filesInput = new RunParameter();
                 // SingleOrDefault gives null when the task has no "fileStreams" parameter, so
                 // reading ParameterID then throws. Two matching parameters also throw.
                 filesInput.ParameterID = task.TaskParameters.SingleOrDefault(m => m.ObjectMemberName == "fileStreams").ParameterID;
-                filesInput.ParameterBinary = (System.Data.Linq.Binary)Automation.Foundation.Common.Serialization.SerializeToBinary(filesList);
+                filesInput.ParameterBinary = Automation.Foundation.Common.Serialization.SerializeToBinary(filesList);
                 log.RunParameters.Add(filesInput);
 
                 // XML [1] - Name of the folder in target repository
@@ -99,7 +98,7 @@ namespace Automation.Interface.UserControls.Develop
 
                 // QueueTime uses local server time.
                 log.QueueTime = DateTime.Now;
-                log.PriorityID = 1;
+                log.PriorityID = (byte)PriorityID.Admin;
                 log.UserID = userInfo.UserID;
 
 

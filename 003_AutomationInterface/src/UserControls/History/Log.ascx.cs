@@ -74,14 +74,14 @@ namespace Automation.Interface.UserControls.History
             // exists after Split, and a non-numeric run id skips the window.
             if (e.Argument.Contains("_") && int.TryParse(e.Argument.Split('_')[0], out runId))
             {
-                string taskType = e.Argument.Split('_')[1];
+                string commandName = e.Argument.Split('_')[1];
 
                 this.rwRunInputOutput.NavigateUrl = "/pages/History/RunInputOutput.aspx?" +
-                    "run_id=" + runId.ToString() + "&command_name=" + taskType;
+                    "run_id=" + runId.ToString() + "&command_name=" + commandName;
 
                 this.rwRunInputOutput.VisibleOnPageLoad = true;
                 // Only "OpenOutput" gives an Output title; any other command is titled Input.
-                this.rwRunInputOutput.Title = "Task " + (taskType == "OpenOutput" ? "Output" : "Input");
+                this.rwRunInputOutput.Title = "Task " + (commandName == "OpenOutput" ? "Output" : "Input");
                 this.rwRunInputOutput.Width = Unit.Pixel(900);
                 this.rwRunInputOutput.Height = Unit.Pixel(700);
             }
@@ -114,20 +114,20 @@ namespace Automation.Interface.UserControls.History
             int sTask = ucCategoryTasks.TaskID;
             // Group join plus DefaultIfEmpty and SelectMany works as a left outer join. A run
             // linked to several schedule tasks appears once per schedule task, and a run with none
-            // still appears once. Only status 5 (shown as Completed) and 4 (shown as Failed) are
+            // still appears once. Only Completed and Failed runs are
             // listed.
             rgLog.DataSource = (from a in dataContext.RunLogs
-                                where a.TaskID == sTask && (a.StatusID == 4 || a.StatusID == 5)
+                                where a.TaskID == sTask && (a.StatusID == (byte)StatusID.Failed || a.StatusID == (byte)StatusID.Completed)
                                 join p in dataContext.ScheduleTasks on a.ScheduleTaskID equals (int?)p.ScheduleTaskID into scheduleTasks
                                 select new
                                 {
                                     RunID = a.RunID,
                                     QueueTime = a.QueueTime,
                                     UserName = a.User.UserName,
-                                    ScheduleTaskNames = scheduleTasks.DefaultIfEmpty(),
-                                    StatusName = a.StatusID == 5 ? "Completed" : "Failed",
+                                    ScheduleTasks = scheduleTasks.DefaultIfEmpty(),
+                                    StatusName = a.StatusID == (byte)StatusID.Completed ? "Completed" : "Failed",
                                     EndTime = a.EndTime
-                                }).SelectMany(m => (from b in m.ScheduleTaskNames
+                                }).SelectMany(m => (from b in m.ScheduleTasks
                                                     select new
                                                     {
                                                         RunID = m.RunID,

@@ -66,13 +66,13 @@ namespace Automation.Interface.UserControls.History
             {
                 using (AutomationDataContext dataContext = new AutomationDataContext(ConnString.Automation))
                 {
-                    var runs = dataContext.RunLogs.FirstOrDefault(t => t.RunID == RunID);
+                    var run = dataContext.RunLogs.FirstOrDefault(t => t.RunID == RunID);
 
-                    if (runs != null)
+                    if (run != null)
                     {
                         if (CommandName == "OpenOutput")
                         {
-                            var output = settings.GetOptionJson<string>(SettingStructure.Run.Column.Output, runs.OptionsJson);
+                            var output = settings.GetOptionJson<string>(SettingStructure.Run.Column.Output, run.OptionsJson);
                             if ((output != null) && (output.Length > 0))
                             {
                                 rtbRunInputOutput.Text = output;
@@ -80,14 +80,14 @@ namespace Automation.Interface.UserControls.History
                         }
                         else if (CommandName == "OpenInput")
                         {
-                            var input = settings.GetOptionJson<string>(SettingStructure.Run.Column.Input, runs.OptionsJson);
+                            var input = settings.GetOptionJson<string>(SettingStructure.Run.Column.Input, run.OptionsJson);
                             if ((input != null) && (input.Length > 0))
                             {
                                 rtbRunInputOutput.Text = input;
                             }
                             else
                             {
-                                var scheduleTask = dataContext.ScheduleTasks.FirstOrDefault(m => m.ScheduleTaskID == runs.ScheduleTaskID);
+                                var scheduleTask = dataContext.ScheduleTasks.FirstOrDefault(m => m.ScheduleTaskID == run.ScheduleTaskID);
                                 if (scheduleTask != null)
                                 {
                                     var schInput = settings.GetOptionJson<string>(SettingStructure.ScheduleTask.Column.Input, scheduleTask.OptionsJson);
@@ -99,7 +99,7 @@ namespace Automation.Interface.UserControls.History
 
                                 }
 
-                                var task = dataContext.Tasks.FirstOrDefault(t => t.TaskID == runs.TaskID);
+                                var task = dataContext.Tasks.FirstOrDefault(t => t.TaskID == run.TaskID);
                                 if (task != null)
                                 {
                                     var taskInput = settings.GetOptionJson<string>(SettingStructure.Task.Column.Input, task.OptionsJson);
@@ -119,8 +119,8 @@ namespace Automation.Interface.UserControls.History
 
         protected void btnClose_Click(object sender, EventArgs e)
         {
-            string stOpenWindow = "<script>CloseOnSubmit()</script>";
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CloseOnSubmit", stOpenWindow, false);
+            string script = "<script>CloseOnSubmit()</script>";
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CloseOnSubmit", script, false);
         }
           
     }

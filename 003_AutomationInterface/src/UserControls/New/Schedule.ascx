@@ -4,7 +4,7 @@
 <h2>Schedules</h2>
 <uc:CategoryTasks ID="ucCategoryTasks" runat="server" />
 <asp:Label ID="lblTaskSubmitted" runat="server" />
-<telerik:RadGrid ID="rgSchedules" runat="server" AutoGenerateColumns="false" OnNeedDataSource="rgLog_NeedDataSource" OnItemDataBound="rgSchedules_ItemDataBound">
+<telerik:RadGrid ID="rgSchedules" runat="server" AutoGenerateColumns="false" OnNeedDataSource="rgSchedules_NeedDataSource" OnItemDataBound="rgSchedules_ItemDataBound">
     <MasterTableView DataKeyNames="ScheduleTaskID" AutoGenerateColumns="false" NoMasterRecordsText="No schedules.">
         <Columns>
             <telerik:GridBoundColumn DataField="ScheduleTaskName" HeaderText="Schedule" HtmlEncode="true" />

@@ -110,7 +110,7 @@ namespace Automation.Interface.UserControls.New
         /// The grid calls this when it needs data again, such as on paging or sorting. It only sets
         /// the source, and the grid binds it itself.
         /// </summary>
-        protected void rgLog_NeedDataSource(object sender, GridNeedDataSourceEventArgs e)
+        protected void rgSchedules_NeedDataSource(object sender, GridNeedDataSourceEventArgs e)
         {
             GetGridDataSource();
         }

@@ -81,25 +81,25 @@ namespace Automation.Interface.UserControls.New
         #region Private Methods
         private void FillSchedule()
         {
-            var scheduledPages = dataContext.ScheduleTasks.Where(m => m.ScheduleTaskID == ScheduleTaskID);
+            var scheduleTasks = dataContext.ScheduleTasks.Where(m => m.ScheduleTaskID == ScheduleTaskID);
 
             rcbPriority.DataSource = Lookups.Priorities;
             rcbPriority.DataBind();
 
-            rcbPriority.SelectedValue = settings.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, 3).ToString();
+            rcbPriority.SelectedValue = settings.GetSetting<int>(SettingSet.Task, TaskID, SettingStructure.Task.Column.DefaultPriorityID, (int)PriorityID.Normal).ToString();
 
-            if (ScheduleTaskID == -1 || !scheduledPages.Any())
+            if (ScheduleTaskID == -1 || !scheduleTasks.Any())
             {
                 // A new schedule offers a non-admin no admin priority either.
                 if (!userInfo.IsInRole(RoleID.Admin)) rcbPriority.Items.Remove(rcbPriority.Items.FindItemByValue("1"));
                 return;
             }
-            var scheduledPage = scheduledPages.Single();
+            var scheduleTask = scheduleTasks.Single();
 
-            if (scheduledPage.ScheduleTaskParameters.Count > 0)
+            if (scheduleTask.ScheduleTaskParameters.Count > 0)
             {
                 List<DataParameter> parameters = new List<DataParameter>();
-                foreach (var p in scheduledPage.ScheduleTaskParameters)
+                foreach (var p in scheduleTask.ScheduleTaskParameters)
                 {
                     parameters.Add(new DataParameter()
                     {
@@ -111,18 +111,18 @@ namespace Automation.Interface.UserControls.New
                 ucTaskParameters.SetParameters(parameters);
             }
 
-            rtbComment.Text = scheduledPage.Comment;
-            rcbPriority.SelectedValue = scheduledPage.PriorityID.ToString();
-            rcbPriority.Enabled = Lookups.Priorities.Where(m => m.PriorityID == scheduledPage.PriorityID).Single().Admin
-                && (userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Admin)) || !Lookups.Priorities.Where(m => m.PriorityID == scheduledPage.PriorityID).Single().Admin;
+            rtbComment.Text = scheduleTask.Comment;
+            rcbPriority.SelectedValue = scheduleTask.PriorityID.ToString();
+            rcbPriority.Enabled = Lookups.Priorities.Where(m => m.PriorityID == scheduleTask.PriorityID).Single().Admin
+                && userInfo.IsInRole(RoleID.Admin) || !Lookups.Priorities.Where(m => m.PriorityID == scheduleTask.PriorityID).Single().Admin;
 
-            if (rcbPriority.Enabled && (!userInfo.IsInRole(RoleID.Admin) && !userInfo.IsInRole(RoleID.Admin)))
+            if (rcbPriority.Enabled && !userInfo.IsInRole(RoleID.Admin))
             {
                 rcbPriority.Items.Remove(rcbPriority.Items.FindItemByValue("1"));
             }
 
-            rtbScheduleName.Text = scheduledPage.ScheduleTaskName;
-            cbEnabled.Checked = scheduledPage.Enabled;
+            rtbScheduleName.Text = scheduleTask.ScheduleTaskName;
+            cbEnabled.Checked = scheduleTask.Enabled;
         }
         private void FillGrid()
         {
@@ -263,8 +263,8 @@ namespace Automation.Interface.UserControls.New
         {
             if (Saved())
             {
-                string stOpenWindow = "<script>CloseOnSubmit()</script>";
-                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CloseOnSubmit", stOpenWindow, false);
+                string script = "<script>CloseOnSubmit()</script>";
+                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CloseOnSubmit", script, false);
             }
         }
 
@@ -281,8 +281,8 @@ namespace Automation.Interface.UserControls.New
 
         protected void btnCancel_Click(object sender, EventArgs e)
         {
-            string stOpenWindow = "<script>CloseOnSubmit()</script>";
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CloseOnSubmit", stOpenWindow, false);
+            string script = "<script>CloseOnSubmit()</script>";
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CloseOnSubmit", script, false);
         }
 
         protected void rgSchedule_NeedDataSource(object sender, GridNeedDataSourceEventArgs e)

@@ -110,10 +110,10 @@ namespace Automation.Interface.UserControls.New
                                                         ScheduleTaskID, SettingStructure.ScheduleTask.Column.Users, new List<ScheduleTaskUser>()).ToList();
                 // All users are loaded once and matched in memory rather than queried per entry.
                 // Stored entries whose UserID has no matching user are left out of the grid.
-                List<User> users1 = dataContext.Users.ToList();
+                List<User> allUsers = dataContext.Users.ToList();
                 foreach (ScheduleTaskUser user in users)
                 {
-                    var us = users1.Where(m => m.UserID == user.UserID).Select(m => new
+                    var us = allUsers.Where(m => m.UserID == user.UserID).Select(m => new
                     {
                         Name = (m.FirstName ?? m.UserName) + " " + m.LastName
                     }).FirstOrDefault();

@@ -61,7 +61,7 @@ namespace Automation.Interface.UserControls.New
 
         private void InitPriorities()
         {
-            if (userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Admin))
+            if (userInfo.IsInRole(RoleID.Admin))
             {
                 rcbPriority.DataSource = Lookups.Priorities;
             }
@@ -79,7 +79,7 @@ namespace Automation.Interface.UserControls.New
 
             int priorityID= settings.GetSetting<int>(SettingSet.Task, ucCategoryTasks.TaskID, SettingStructure.Task.Column.DefaultPriorityID, Convert.ToInt32(PriorityID.Normal));
 
-            if (userInfo.IsInRole(RoleID.Admin) || userInfo.IsInRole(RoleID.Admin))
+            if (userInfo.IsInRole(RoleID.Admin))
             {
                 rcbPriority.SelectedValue = priorityID.ToString();
             }
@@ -253,17 +253,17 @@ namespace Automation.Interface.UserControls.New
                 runLog.ScheduleTaskID = ScheduleTaskID;
 
 
-                string serviceName = settings.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, scheduleTask.Task.TaskOptionsXml);
+                string machineName = settings.GetOptionXML<string>(SettingStructure.Task.Column.MachineToRun, scheduleTask.Task.TaskOptionsXml);
 
-                if (serviceName == null || serviceName.Trim().Length == 0)
+                if (machineName == null || machineName.Trim().Length == 0)
                 {
-                    string appSettingXML = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
-                    serviceName = settings.GetOptionJson<string>(SettingStructure.Application.Column.MachineToRun, appSettingXML);
+                    string properties = settings.GetSetting<string>(SettingStructure.Application.Column.AutomationServiceProperties);
+                    machineName = settings.GetOptionJson<string>(SettingStructure.Application.Column.MachineToRun, properties);
                 }
 
-                if (serviceName != null && serviceName.Trim().Length > 0)
+                if (machineName != null && machineName.Trim().Length > 0)
                 {
-                    runLog.RunOptionsXml = settings.SetOptionXML(SettingStructure.Run.Column.WaitingMachineMessage, "Waiting to run on " + serviceName + " machine...", runLog.RunOptionsXml);
+                    runLog.RunOptionsXml = settings.SetOptionXML(SettingStructure.Run.Column.WaitingMachineMessage, "Waiting to run on " + machineName + " machine...", runLog.RunOptionsXml);
                 }
 
                 foreach (ScheduleTaskParameter scheduleTaskParameter in scheduleTask.ScheduleTaskParameters)

@@ -1,11 +1,12 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="Automation.Interface.UserControls.Running.Tasks" %>
+<%@ Import Namespace="Automation.Foundation.Data" %>
 <telerik:RadAjaxManager ID="RadAjaxManager1" runat="server" />
 <h2>Running Tasks</h2>
 <p>
     <asp:Button ID="btnRefresh" runat="server" Text="Refresh" OnClick="btnRefresh_Click" />
     <asp:ImageButton ID="ibtnRefresh" runat="server" ImageUrl="~/Design/images/info.png" AlternateText="Refresh" OnClick="ibtnRefresh_Click" />
 </p>
-<telerik:RadGrid ID="rgTasks" runat="server" AutoGenerateColumns="false" OnNeedDataSource="rgLog_NeedDataSource">
+<telerik:RadGrid ID="rgTasks" runat="server" AutoGenerateColumns="false" OnNeedDataSource="rgTasks_NeedDataSource">
     <MasterTableView DataKeyNames="RunID" AutoGenerateColumns="false" NoMasterRecordsText="No task is queued or running.">
         <Columns>
             <telerik:GridBoundColumn DataField="RunID" HeaderText="Run" />
@@ -19,7 +20,7 @@
                 <ItemTemplate>
                     <asp:LinkButton ID="ibOpenTaskDetails" runat="server" Text="Details" CommandName="OpenDetails" CommandArgument='<%# Eval("RunID") %>' OnCommand="ibOpenTaskDetails_Command" />
                     <asp:LinkButton ID="ibKill" runat="server" Text="Kill" CommandName="KillTask" CommandArgument='<%# Eval("RunID") %>' OnCommand="ibKill_Command"
-                        Visible='<%# (byte)Eval("StatusID") == 3 %>' OnClientClick="return confirm('Kill this run?');" />
+                        Visible='<%# (byte)Eval("StatusID") == (byte)StatusID.Running %>' OnClientClick="return confirm('Kill this run?');" />
                 </ItemTemplate>
             </telerik:GridTemplateColumn>
         </Columns>

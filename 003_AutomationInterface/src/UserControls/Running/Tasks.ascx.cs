@@ -77,8 +77,8 @@ namespace Automation.Interface.UserControls.Running
             var runs = (from a in dataContext.RunLogs
                         .Where(m => m.StatusID >= (byte)StatusID.Submitted && m.StatusID <= (byte)StatusID.Running)
                         join p in dataContext.ScheduleTasks on a.ScheduleTaskID equals p.ScheduleTaskID into schedules
-                        select new { a.RunID, a.ProcessID, a.QueueTime, UserName = a.User.UserName, ScheduleTaskNames = schedules.DefaultIfEmpty(), a.StatusID, a.Task.TaskName, CategoryName = a.Task.TaskCategory.CategoryName })
-                        .SelectMany(m => m.ScheduleTaskNames
+                        select new { a.RunID, a.ProcessID, a.QueueTime, UserName = a.User.UserName, ScheduleTasks = schedules.DefaultIfEmpty(), a.StatusID, a.Task.TaskName, CategoryName = a.Task.TaskCategory.CategoryName })
+                        .SelectMany(m => m.ScheduleTasks
                             .Select(b => new { m.RunID, m.ProcessID, m.QueueTime, m.UserName, m.StatusID, ScheduleTaskName = b.ScheduleTaskName, m.TaskName, m.CategoryName }))
                         .OrderByDescending(n => n.StatusID)
                         .ThenByDescending(n => n.QueueTime)
@@ -109,7 +109,7 @@ namespace Automation.Interface.UserControls.Running
         /// The grid calls this whenever it needs data; Rebind triggers it, so refreshes and
         /// confirmations go through here.
         /// </summary>
-        protected void rgLog_NeedDataSource(object sender, GridNeedDataSourceEventArgs e)
+        protected void rgTasks_NeedDataSource(object sender, GridNeedDataSourceEventArgs e)
         {
             GetGridDataSource();
             rwTaskOutput.VisibleOnPageLoad = false;
