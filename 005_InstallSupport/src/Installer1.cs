@@ -86,23 +86,23 @@ namespace InstallSupport
             try
             {
                 string id = savedState["ProductID"].ToString();
-                string s1 = @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\";
-                string s2 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
+                string wow64UninstallKey = @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\";
+                string uninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
                 // Collapses doubled separators, e.g. "C:\\App\\" becomes "C:\App\".
-                string s3 = savedState["TargetDir"].ToString().Replace(@"\\", @"\");
+                string targetDir = savedState["TargetDir"].ToString().Replace(@"\\", @"\");
 
                 // The native and WOW6432Node uninstall entries are each updated if present. An
                 // absent one is skipped without error.
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(s2 + id, true);
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(uninstallKey + id, true);
                 if (key != null)
                 {
-                    try { key.SetValue(SettingsService.InstallLocation, s3); }
+                    try { key.SetValue(SettingsService.InstallLocation, targetDir); }
                     finally { key.Close(); }
                 }
-                key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(s1 + id, true);
+                key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(wow64UninstallKey + id, true);
                 if (key != null)
                 {
-                    try { key.SetValue(SettingsService.InstallLocation, s3); }
+                    try { key.SetValue(SettingsService.InstallLocation, targetDir); }
                     finally { key.Close(); }
                 }
             }
@@ -128,8 +128,8 @@ namespace InstallSupport
             SettingsService settingsService = new SettingsService();
 
             var binding = new BasicHttpsBinding();
-            // 2147483647 is int.MaxValue, the largest message size the binding accepts.
-            binding.MaxReceivedMessageSize = 2147483647;
+            // The largest message size the binding accepts.
+            binding.MaxReceivedMessageSize = int.MaxValue;
             binding.Security.Mode = BasicHttpsSecurityMode.Transport;
             // Allows 60 seconds per send.
             binding.SendTimeout = new TimeSpan(0, 0, 60);
@@ -277,7 +277,7 @@ namespace InstallSupport
                 Database = database,
                 Login = login,
                 Password = password,
-                DbType = 0
+                DbType = (byte)Automation.Foundation.Data.DbType.SqlServer
             };
 
             settingsService.Save(connectionData);
