@@ -83,13 +83,11 @@ namespace StartInterface
 
             try
             {
-                var port_ = port.ToString();
-                var url = $"http://localhost:{port_}";
+                var url = $"http://localhost:{port}";
                 var dir = Environment.CurrentDirectory;
                 Process process = new Process();
-                var startInfo = dir + @"\Resources\Webhost\CassiniDev4-console.exe";
-                process.StartInfo.FileName = startInfo;
-                process.StartInfo.Arguments = $@"/a:""{dir + @"\interface"}"" /pm:Specific /p:{port_}";
+                process.StartInfo.FileName = dir + @"\Resources\Webhost\CassiniDev4-console.exe";
+                process.StartInfo.Arguments = $@"/a:""{dir + @"\interface"}"" /pm:Specific /p:{port}";
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.Start();
